@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class FreezeRotation : MonoBehaviour
+{
+
+    void LateUpdate()
+    {
+        transform.rotation = Quaternion.identity;
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class NGUISetHeight : MonoBehaviour {
+    public bool useDeviceHeight;
+
+	void Start(){
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/**
+*	This class manages enablement and disablement
+*	of the attached game object on specified platforms
+*/
+
+public class PlatformEnablement : MonoBehaviour {
+	//flags to enable on any platforms
+    public bool enable_iPhone = true;
+    public bool enable_android = true;
+    public bool enable_windowsPhone = true;
+	
+	void Start () {
+		gameObject.SetActive(enable_android);
+	}
+}

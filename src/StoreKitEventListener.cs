@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+public class StoreKitEventListener : MonoBehaviour
+{
+	void Start()
+	{
+		DontDestroyOnLoad( gameObject );
+	}
+}

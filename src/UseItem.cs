@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class UseItem : MonoBehaviour
+{
+	
+	
+	public UseItem ()
+	{
+	}
+}

@@ -386,4 +386,208 @@ public partial class GameDefs : MonoBehaviour {
 			new float[] { 2f,2f,2f,2f,2f },		
 			0,0 )
 	};
+
+	public enum BoosterType
+	{
+		Off,
+		Armor,
+		Health,
+		Rage,
+		Money,
+		Points,
+		Damage
+	}
+
+	public enum ZombieType
+	{
+		MaleGeneric,
+		FemaleGeneric,
+		Unicycle,
+		Unicycle2,
+		Unicycle3
+	}
+
+	public enum ResourcePool
+	{
+		ZOMBS,
+		GIANT,
+		TRUCKER,
+		STARTER_NORMAL,
+		TOP_NORMAL,
+		ALL,
+		LAST_CHANCE,
+		BUGS
+	}
+
+	public enum WaveAwardType
+	{
+		AWARD_COINS,
+		AWARD_GEM_OR_COINS
+	}
+
+	public enum ZoneType
+	{
+		FREE_PLAY,
+		TUTORIAL,
+		ZOMBIES,
+		ZOMBS_BOSS,
+		BUG_BOSS
+	}
+
+	public class ZoneDef
+	{
+		// Per-night values the constructor does not carry; the game's own table is lost, so these are plain values:
+		// start money, breaches the house can take, seconds before the first wave, bravery bonus for calling it early.
+		static readonly int[,] plainValues = {
+			{ 300, 10, 30, 100 }, { 300, 10, 30, 100 }, { 400, 10, 30, 200 }, { 500, 10, 30, 300 },
+			{ 600, 10, 30, 400 }, { 700, 10, 30, 500 }, { 800, 10, 30, 600 }, { 900, 10, 30, 700 },
+			{ 1000, 10, 30, 800 }, { 1100, 10, 30, 900 }, { 1200, 10, 30, 1000 }, { 1300, 10, 30, 1100 } };
+
+		public string zoneName;
+		public string zoneDesc;
+		public ZoneType type;
+		public int maxDefenders;
+		public int startMoney;
+		public int zoneHealth;
+		public int navMeshLayerMask;
+		public int floorLayerMask;
+		public float startDelay;
+		public int braveryBonus;
+		public float zoomOutDistance = 60f;
+		public float zoomInDistance = 30f;
+
+		public ZoneDef(string id, ZoneType type, int maxDefenders)
+		{
+			int zone = int.Parse(id);
+			zoneName = id;
+			zoneDesc = type.ToString().Replace('_', ' ');
+			this.type = type;
+			this.maxDefenders = maxDefenders;
+			startMoney = plainValues[zone, 0];
+			zoneHealth = plainValues[zone, 1];
+			startDelay = plainValues[zone, 2];
+			braveryBonus = plainValues[zone, 3];
+			// Night n opens navmesh layer n and floor layer 15 + n (the floor layer tells a zombie's zone).
+			navMeshLayerMask = 1 << zone;
+			floorLayerMask = 1 << (15 + zone);
+		}
+	}
+
+	public class AwardScreen
+	{
+		public int type;
+		public string name;
+		public string description;
+		public string spriteName;
+		public string spriteName2;
+		public string price;
+		public string stats;
+	}
+
+	// An award screen of a night: type 1 shows coins, type 2 a gem or coins.
+	public class WaveAward : AwardScreen
+	{
+		public WaveAward(WaveAwardType awardType, int coins, int gems, int wave)
+		{
+			type = awardType == WaveAwardType.AWARD_COINS ? 1 : 2;
+			name = "Wave " + wave + " Award";
+			if (awardType == WaveAwardType.AWARD_COINS)
+			{
+				description = "You earned " + coins.ToString("n0") + " coins!";
+				spriteName = "Coins";
+				price = coins.ToString("n0");
+			}
+			else
+			{
+				description = "You earned " + gems + " gems or coins!";
+				spriteName = "Gem";
+				spriteName2 = "Coins";
+				price = gems.ToString();
+			}
+			stats = "Wave " + wave;
+		}
+	}
+
+	public class ZoneAwards
+	{
+		public bool showAwards;
+		public int points;
+		public WaveAward[] awards;
+
+		public ZoneAwards(bool showAwards, int points, WaveAward[] awards)
+		{
+			this.showAwards = showAwards;
+			this.points = points;
+			this.awards = awards;
+		}
+	}
+
+	public class TipDef
+	{
+		public string tip;
+		public string spriteName;
+		public int storeItemIndex;
+
+		public TipDef(string descr1Key, string descr2Key, string thumbSprite, int index)
+		{
+			tip = descr1Key + " " + descr2Key;
+			spriteName = thumbSprite;
+			storeItemIndex = index;
+		}
+	}
+
+	public class SpawnInfo
+	{
+		public string spawner;
+		public string entrance;
+		public ZombieType type;
+		public float interval;
+		public int count;
+		public float delay;
+		public bool randomize;
+		public string waitForSpawnerTag;
+		public string spawnerTag;
+	}
+
+	public class WaveInfo
+	{
+		public SpawnInfo[] spawners;
+	}
+
+	public class ZoneInfo
+	{
+		public string name;
+		public WaveInfo[] waves;
+
+		// The zombie types each pool draws from. The game's own table is lost: the two walking zombies stand for every pool.
+		static readonly Dictionary<ResourcePool, ZombieType[]> poolTypes = new Dictionary<ResourcePool, ZombieType[]>() {
+			{ ResourcePool.ZOMBS, new ZombieType[] { ZombieType.MaleGeneric, ZombieType.FemaleGeneric } },
+			{ ResourcePool.GIANT, new ZombieType[] { ZombieType.MaleGeneric } },
+			{ ResourcePool.TRUCKER, new ZombieType[] { ZombieType.MaleGeneric } },
+			{ ResourcePool.STARTER_NORMAL, new ZombieType[] { ZombieType.MaleGeneric } },
+			{ ResourcePool.TOP_NORMAL, new ZombieType[] { ZombieType.FemaleGeneric } },
+			{ ResourcePool.ALL, new ZombieType[] { ZombieType.MaleGeneric, ZombieType.FemaleGeneric } },
+			{ ResourcePool.LAST_CHANCE, new ZombieType[] { ZombieType.MaleGeneric, ZombieType.FemaleGeneric } },
+			{ ResourcePool.BUGS, new ZombieType[] { ZombieType.FemaleGeneric } }};
+
+		// One wave for each index of the per-wave arrays: that many zombies of a type drawn from the wave's pool, from the
+		// spawner "Front" to the entrance "Entry1" (both held by the navMeshScene builder), one every 3 s divided by the scale.
+		public ZoneInfo(string name, int numWaves, int[] counts, ResourcePool[] pools, float[] scales, int time1, int time2)
+		{
+			this.name = name;
+			waves = new WaveInfo[counts.Length];
+			for (int w = 0; w < counts.Length; w++)
+			{
+				ZombieType[] types = poolTypes[pools[w]];
+				SpawnInfo spawn = new SpawnInfo();
+				spawn.spawner = "Front";
+				spawn.entrance = "Entry1";
+				spawn.type = types[w % types.Length];
+				spawn.count = counts[w];
+				spawn.interval = 3f / scales[w];
+				waves[w] = new WaveInfo();
+				waves[w].spawners = new SpawnInfo[] { spawn };
+			}
+		}
+	}
 }

@@ -1,0 +1,101 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+namespace ReKillers.Host
+{
+	// Plays Unity's part: creates AppManager's object once, registers the scene builders, loads mainScene, and follows a script.
+	public static class Host
+	{
+		public static void Boot()
+		{
+			Engine.RegisterScene("mainScene", MainScene.Build);
+			var app = new GameObject("AppManager");
+			app.AddComponent<AppManager>();
+			Engine.LoadScene("mainScene");
+		}
+
+		public static void Run(string line)
+		{
+			string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#"))
+			{
+				return;
+			}
+			Engine.Log("> " + line.Trim());
+			switch (words[0])
+			{
+				case "tap":
+					Tap(words[1]);
+					break;
+				case "slide":
+					Slide(words[1], Number(words[2]));
+					break;
+				case "wait":
+					Engine.RunSeconds(Number(words[1]));
+					break;
+				case "screen":
+					Screen();
+					break;
+				case "prefs":
+					Prefs();
+					break;
+				default:
+					Engine.Log("unknown command: " + words[0]);
+					break;
+			}
+		}
+
+		static float Number(string word)
+		{
+			return float.Parse(word, CultureInfo.InvariantCulture);
+		}
+
+		// Sends OnClick to the active object of that name when its collider (if it has one) is enabled, as UICamera's raycast would.
+		public static bool Tap(string name)
+		{
+			GameObject target = GameObject.Find(name);
+			if (target == null || (target.collider != null && !target.collider.enabled))
+			{
+				Engine.Log("nothing to tap: " + name);
+				return false;
+			}
+			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			return true;
+		}
+
+		public static void Slide(string name, float value)
+		{
+			GameObject target = GameObject.Find(name);
+			UISlider slider = target != null ? target.GetComponent<UISlider>() : null;
+			if (slider == null)
+			{
+				Engine.Log("no slider: " + name);
+				return;
+			}
+			slider.sliderValue = value;
+		}
+
+		// Prints the active panels, then each active label that has text.
+		public static void Screen()
+		{
+			UIPanel[] panels = (UIPanel[])UnityEngine.Object.FindObjectsOfType(typeof(UIPanel));
+			Engine.Log("panels: " + string.Join(", ", panels.Select(p => p.name)));
+			foreach (UILabel label in (UILabel[])UnityEngine.Object.FindObjectsOfType(typeof(UILabel)))
+			{
+				if (label.text != "")
+				{
+					Engine.Log("label " + label.name + ": " + label.text);
+				}
+			}
+		}
+
+		public static void Prefs()
+		{
+			string path = Environment.GetEnvironmentVariable("REKILLERS_PREFS") ?? "prefs.txt";
+			Engine.Log(File.Exists(path) ? File.ReadAllText(path).TrimEnd() : "(no saved prefs)");
+		}
+	}
+}

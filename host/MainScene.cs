@@ -36,6 +36,10 @@ namespace ReKillers.Host
 			Buttons(menu.scoreTablePanel, Command.CloseScoreTable);
 			menu.confirmButton = Button<MenuCommand>("confirmButton", menu.confirmPanel.transform).GetComponent<UIButton>();
 			menu.cancelButton = Button<MenuCommand>("cancelButton", menu.confirmPanel.transform).GetComponent<UIButton>();
+			menu.confirmButtonText = Add<UILabel>("confirmButtonText", menu.confirmButton.transform);
+			menu.cancelButtonText = Add<UILabel>("cancelButtonText", menu.cancelButton.transform);
+			menu.confirmationMessage = Add<UILabel>("confirmationMessage", menu.confirmPanel.transform);
+			menu.okMessage = Add<UILabel>("okMessage", menu.okPanel.transform);
 
 			menu.subStorePanel = menu.storePanelGems = Add<UIPanel>("storePanelGems", menu.StorePanel.transform);
 			menu.storePanelElites = Add<UIPanel>("storePanelElites", menu.StorePanel.transform, false);

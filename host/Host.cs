@@ -12,6 +12,7 @@ namespace ReKillers.Host
 		public static void Boot()
 		{
 			Engine.RegisterScene("mainScene", MainScene.Build);
+			Engine.RegisterScene("navMeshScene", NavMeshScene.Build);
 			var app = new GameObject("AppManager");
 			app.AddComponent<AppManager>();
 			Engine.LoadScene("mainScene");

@@ -58,6 +58,7 @@ namespace ReKillers.Host
 			menu.fire.AddComponent<ParticleEmitter>();
 			menu.fire.AddComponent<ParticleRenderer>();
 			Fill(menu);
+			Finish();
 		}
 
 		static UIPanel Panel(string name, Transform parent, bool active)

@@ -8,9 +8,12 @@ namespace ReKillers.Host
 	// What the scene builders share: blank named objects, and a reflection pass that fills a script's serialized references.
 	public static class SceneBuilder
 	{
+		static readonly System.Collections.Generic.List<GameObject> built = new System.Collections.Generic.List<GameObject>();
+
 		public static GameObject Blank(string name, Transform parent = null, bool active = true)
 		{
 			var go = new GameObject(name);
+			built.Add(go);
 			if (parent != null)
 			{
 				go.transform.parent = parent;
@@ -25,20 +28,13 @@ namespace ReKillers.Host
 		}
 
 		// Every public field of a GameObject or component type that is still empty gets a blank child object named after the
-		// field, with that component; arrays of them get no elements.
+		// field, with that component; the rest get what Unity's serialization gives them (see Serialized).
 		public static void Fill(Component script)
 		{
+			Serialized(script);
 			foreach (FieldInfo field in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 			{
 				Type type = field.FieldType;
-				if (type.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(type.GetElementType()))
-				{
-					if (field.GetValue(script) == null)
-					{
-						field.SetValue(script, Array.CreateInstance(type.GetElementType(), 0));
-					}
-					continue;
-				}
 				if (field.GetValue(script) as UnityEngine.Object || !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
 				{
 					continue;
@@ -53,6 +49,44 @@ namespace ReKillers.Host
 					field.SetValue(script, type == typeof(Transform) ? go.transform : go.AddComponent(type));
 				}
 			}
+		}
+
+		// As Unity deserializes a script: its public arrays, lists and strings are empty, never null.
+		public static void Serialized(Component script)
+		{
+			foreach (FieldInfo field in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+			{
+				Type type = field.FieldType;
+				if (field.GetValue(script) != null || field.IsInitOnly)
+				{
+					continue;
+				}
+				if (type.IsArray)
+				{
+					field.SetValue(script, Array.CreateInstance(type.GetElementType(), 0));
+				}
+				else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+				{
+					field.SetValue(script, Activator.CreateInstance(type));
+				}
+				else if (type == typeof(string))
+				{
+					field.SetValue(script, "");
+				}
+			}
+		}
+
+		// The end of a scene's build: every script on the objects built gets Unity's serialized defaults.
+		public static void Finish()
+		{
+			foreach (GameObject go in built)
+			{
+				foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
+				{
+					Serialized(script);
+				}
+			}
+			built.Clear();
 		}
 
 		// A tappable button: a collider (NGUI's hit area), a UIButton and the given command component.

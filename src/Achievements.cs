@@ -13,7 +13,7 @@ public class Achievements
 
 	private const string countPrefix = "Achievement";
 	private static readonly string[] counts = {
-		"PerfectBonusWaves", "WavesWon", "ZonesWon", "RageUses", "CoinBoosterUses", "PointsBoosterUses", "DamageBoosterUses",
+		"Kills", "PerfectBonusWaves", "WavesWon", "ZonesWon", "RageUses", "CoinBoosterUses", "PointsBoosterUses", "DamageBoosterUses",
 		"StickyOilUses", "StunGrenadeUses", "CorpseCocktailUses", "ZombBombUses", "WalkerMineUses", "JawsOfUnDeathKills" };
 
 	public ScoreDef[] scoreDefs;
@@ -53,6 +53,7 @@ public class Achievements
 		PlayerPrefsX.Save();
 	}
 
+	public void reportKill(int scoreThisZone, int currentMoney, SimpleDefender defender) { count("Kills"); }
 	public void reportPefectBonusWave() { count("PerfectBonusWaves"); }
 	public void reportWaveWon(int waveNum) { count("WavesWon"); }
 	public void reportZoneWon(int zoneNum) { count("ZonesWon"); }

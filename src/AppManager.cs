@@ -24,6 +24,11 @@ public class AppManager : MonoBehaviour
 	public bool showGemStore;
 	public List<GoogleSkuInfo> googleSkus;
 	public Achievements achievements = new Achievements();
+	public int dailyGemBonus;
+	// An item reward from a reward service; none gives one here.
+	public string pendingItemRewardID;
+	public int pendingItemRewardCount;
+	public bool isIAPVulnerable;
 
 	public static AppManager instance {
 		get {
@@ -37,6 +42,17 @@ public class AppManager : MonoBehaviour
 	public int gemBalance {
 		get {
 			return PlayerPrefsX.GetInt(GameDefs.DATA_GemBalance, 0);
+		}
+	}
+
+	public void awardGems(int amount)
+	{
+		int newBalance = gemBalance + amount;
+		PlayerPrefsX.SetInt(GameDefs.DATA_GemBalance, newBalance);
+		PlayerPrefsX.Save();
+		if (onGemTransaction != null)
+		{
+			onGemTransaction(amount, newBalance);
 		}
 	}
 

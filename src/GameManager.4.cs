@@ -1,8 +1,6 @@
-using Eraser;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using GalvaNoLibrary;
 using Utils;
 using System.Linq;
 

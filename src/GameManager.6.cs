@@ -275,7 +275,7 @@ public partial class GameManager : MonoBehaviour
         cinemaCam.gameObject.SetActive(true);
         mainCam.gameObject.SetActive(false);
 
-        moveToPos = entranceInfo.gameObject.transform.position;
+        Vector3 moveToPos = entranceInfo.gameObject.transform.position;
 
         zombieMob.transform.position = entranceInfo.zombieMobLocation.transform.position;
         zombieMob.transform.rotation = entranceInfo.zombieMobLocation.transform.rotation;

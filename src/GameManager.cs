@@ -1,9 +1,311 @@
 using UnityEngine;
 using System;
+using System.Collections;
+using System.Collections.Generic;
 
 using Utils;
 
 public partial class GameManager : MonoBehaviour {
+
+	// Traps out at once; also the number of the intro cinema's spawners (Spawner_IntroCinema1..3).
+	private const int MAX_TRAPS_IN_PLAY = 3;
+
+	private static GameManager _instance;
+
+	public static GameManager instance {
+		get {
+			if (!_instance) {
+				_instance = (GameManager)FindObjectOfType(typeof(GameManager));
+			}
+			return _instance;
+		}
+	}
+
+	private State _state;
+	private State _prevState;
+
+	private State state {
+		get {
+			return _state;
+		}
+		set {
+			_prevState = _state;
+			_state = value;
+		}
+	}
+
+	public event OnDefenderRelievedDelegate onDefenderRelieved;
+	public event OnDefenderSelectedDelegate onDefenderSelected;
+	public event OnDefenderUpgradedDelegate onDefenderUpgraded;
+	public event OnEntranceRevealedDelegate onEntranceRevealed;
+	public event OnPlaceModeStartedDelegate onPlaceModeStarted;
+	public event OnPlaceModeStoppedDelegate onPlaceModeStopped;
+	public event OnStateEnterDelegate onStateEnter;
+	public event OnStateExitDelegate onStateExit;
+	public event OnWaveWonDelegate onWaveWon;
+
+	// Scene references, set in the scene.
+	public Camera cinemaCam;
+	public Camera mainCam;
+	public Camera NGUI_AwardMenuCamera;
+	public Camera NGUI_BonusWaveCamera;
+	public Camera NGUI_GameMessageCamera;
+	public Camera NGUI_InGameCamera;
+	public Camera NGUI_PauseMenuCamera;
+	public Camera NGUI_UpgradeCamera;
+	public UIPanel confirmPanel;
+	public UIPanel defPanel;
+	public UIPanel NGUI_AwardPanel;
+	public UIPanel NGUI_GemBonusPanel;
+	public UIPanel NGUI_PausePanel;
+	public UIPanel NGUI_StorePanel;
+	public UIPanel NGUI_SubStorePanel;
+	public UIPanel NGUI_UpgradePanel;
+	public UIPanel NGUI_WaveSaverPanel;
+	public UIPanel NGUI_ZoneCompletePanel;
+	public UIPanel NGUI_ZoneContinuePanel;
+	public UIPanel NGUI_ZoneLostPanel;
+	public UIPanel okPanel;
+	public UIPanel powerChargePanel;
+	public UIPanel powerLabelPanel;
+	public UIPanel powerPanel;
+	public UIPanel scoreTablePanel;
+	public UIPanel shieldPanel;
+	public UIPanel signPanel;
+	public UIPanel storePanelBoosters;
+	public UIPanel storePanelElites;
+	public UIPanel storePanelGems;
+	public UIPanel storePanelItems;
+	public UIPanel toastPanel;
+	public UIPanel topPanel;
+	public UIPanel trapChargePanel;
+	public UIPanel trapLabelPanel;
+	public UIPanel trapPanel;
+	public GameWonPanel gameWonPanel;
+	public NightTitlePanel nightTitlePanel;
+	public UILabel awardDescLabel;
+	public UILabel awardDescLabel2;
+	public UILabel awardPrice;
+	public UILabel awardStats;
+	public UILabel awardTitleLabel;
+	public UILabel awardTitleLabel2;
+	public UILabel bonusMoneyLabel;
+	public UILabel boosterLabel;
+	public UILabel breachLabel;
+	public UILabel cancelButtonText;
+	public UILabel confirmationMessage;
+	public UILabel confirmButtonText;
+	public UILabel costToSellLabel;
+	public UILabel costToUpgradeLabel;
+	public UILabel defenderCountLabel;
+	public UILabel gemCountLabel;
+	public UILabel gemLabel;
+	public UILabel helpBoosterLabel;
+	public UILabel helpSellLabel;
+	public UILabel helpUpgradeLabel;
+	public UILabel mobStopperLabel;
+	public UILabel moneyLabel;
+	public UILabel okMessage;
+	public UILabel pauseQuitLabel;
+	public UILabel[] powerLabels;
+	public UILabel rageLabel;
+	public UILabel scoreLabel;
+	public UILabel statsLabel;
+	public UILabel statsValueLabel;
+	public UILabel toastLabel;
+	public UILabel[] trapLabels;
+	public UILabel waveLabel;
+	public UILabel waveSaverText;
+	public UISprite awardSprite;
+	public UISprite awardSprite2;
+	public UISprite awardSprite3;
+	public UISprite boosterArmorBg;
+	public UISprite boosterCoinsBg;
+	public UISprite boosterDamageBg;
+	public UISprite boosterHealthBg;
+	public UISprite boosterPointsBg;
+	public UISprite boosterRageBg;
+	public UISprite boosterSprite;
+	public UISprite boosterTutorialArrow;
+	public UISprite callWaveFill;
+	public UISprite coinSprite;
+	public UISprite[] defShieldSprites;
+	public UISprite gemSprite;
+	public UISprite lockSprite;
+	public UISprite loseTipSign;
+	public UISprite minimapBaseSprite;
+	public UISprite rageFillShield;
+	public UISprite sellButtonBackground;
+	public UISprite shieldSprite;
+	public UISprite signTip;
+	public UISprite statsBackground;
+	public UISprite toastBackground;
+	public UISprite toastPic;
+	public UISprite upgradeButtonBackground;
+	public UISprite waveSprite;
+	public UIButton boosterButton;
+	public UIButton boosterButtonNone;
+	public UIButton[] boosterButtons;
+	public UIButton callWaveButton;
+	public UIButton cancelButton;
+	public UIButton confirmButton;
+	public UIButton[] debugButtons;
+	public UIButton pauseButton;
+	public UIButton sellButton;
+	public UIButton skipCinemaButton;
+	public UIButton speedButton;
+	public UIButton upgradeButton;
+	public PlaceableButton[] defButtons;
+	public PlaceableButton[] powerButtons;
+	public PlaceableButton[] trapButtons;
+	public ChargeIcon[] powerChargeButtons;
+	public ChargeIcon[] trapChargeButtons;
+	public DefButtonBackground[] defButtonBgs;
+	public Tutorial tutorial;
+	public iTweenTitle titleMessage;
+	public EntranceInfo[] entrances;
+	public MinimapZone greatRoomMinimapZone;
+	public MinimapZone[] minimapZones;
+	public OcclusionList[] zoneOcclusions;
+	public BonusRound[] bonusRounds;
+	public UIAtlas extensionAtlas;
+	public UIFont whiteArmy;
+	public GameObject[] blackBoxes;
+	public GameObject[] ceilings;
+	public GameObject defenderDeathEffect;
+	public GameObject frontDoorBlocker;
+	public GameObject introMine;
+	public GameObject introMineArmed;
+	public GameObject introMineTriggered;
+	public GameObject lensFlares;
+	public GameObject rangeMesh;
+	public GameObject[] roofs;
+	public GameObject[] spawnGroupEast;
+	public GameObject[] spawnGroupNorth;
+	public GameObject[] spawnGroupSouth;
+	public GameObject[] spawnGroupWest;
+	public GameObject[] stairTargets;
+	public GameObject unlockContainer;
+	public GameObject unlockContainer2;
+	public GameObject zombieMob;
+	public GameObject zombieSpawnerPrefab;
+	public Transform bloodPuddles;
+	public Transform boosterArmorActivateEffect;
+	public Transform boosterArmorEffect;
+	public Transform boosterDamageActivateEffect;
+	public Transform boosterDamageEffect;
+	public Transform boosterHealthActivateEffect;
+	public Transform boosterHealthEffect;
+	public Transform boosterMoneyActivateEffect;
+	public Transform boosterMoneyEffect;
+	public Transform boosterPointsActivateEffect;
+	public Transform boosterPointsEffect;
+	public Transform boosterRageActivateEffect;
+	public Transform boosterRageEffect;
+	public Transform coinBonus2x;
+	public Transform coinBonusLargeEffect;
+	public Transform coinBonusSmallEffect;
+	public Transform coinEffect;
+	public Transform confettiEffect;
+	public Transform gib;
+	public Transform gibBlood;
+	public Transform lightPulseEffect;
+	public Transform rageActiveEffect;
+	public Transform rageArmedEffect;
+	public Transform rageEngageEffect;
+	public Transform selectedEffect;
+	public Transform upgradeEffect;
+
+	// Tuning values; the game's own are lost, so these are plain ones.
+	public bool alwaysShowDefenders;
+	public bool alwaysShowHealth;
+	public float attackGoalIgnoreDistance = 3f;
+	public float defenderMinCloseness = 2f;
+	public float defenderRageRechargeAmount = 1f;
+	public float defenderRageRechargeRate = 1f;
+	public float defenderRechargeAmount = 1f;
+	public float defenderRechargeRate = 1f;
+	public float fireSpreadRadius = 3f;
+	public bool neverLose;
+	public bool showDebugButtonsAtStart;
+	public float trapMinCloseness = 2f;
+	public bool unlockAllWeapons;
+	public float zombieMinCloseness = 2f;
+	public float zombieSpeedScale = 1f;
+
+	// The night's state.
+	private UIAnchor anchorToMove;
+	private List<GameDefs.AwardScreen> awardScreenQueue = new List<GameDefs.AwardScreen>();
+	private AwardState awardState;
+	private int bonusMoney;
+	private bool closeStore;
+	private int currentAwardScreen;
+	public List<SimpleDefender> currentDefenders = new List<SimpleDefender>();
+	public int currentFloorLayerMask;
+	public int currentMoney;
+	public int currentNavMeshLayerMask;
+	private Placeable currentPlaceable;
+	private List<ZombieSpawner> currentSpawners = new List<ZombieSpawner>();
+	public List<SimpleTrap> currentTraps = new List<SimpleTrap>();
+	public List<SimpleSeeker> currentZombies = new List<SimpleSeeker>();
+	private float defenderRageRechargeTime;
+	private float defenderRechargeTime;
+	public int defendersLostThisZone;
+	private int defendersSoldThisZone;
+	private bool delayZoneStart;
+	private bool draggingPlaceableBegan;
+	private bool enableVigTex;
+	private EntranceInfo entranceInfo;
+	private bool fastForward;
+	private List<EntranceInfo> firstWaveEntrances;
+	private Fisheye fisheyeEffect;
+	private string gameOverMessage;
+	private GrayscaleEffect grayscaleEffect;
+	public bool inBonusWave;
+	private bool inBoosterSelection;
+	private Transform introMineArmedEffectInstance;
+	private int lastAwardScreen;
+	private bool lockInput;
+	private float lodVigIntensity;
+	private bool lodVignette;
+	private int moneyEarnedThisZone;
+	private NoiseEffect noiseEffect;
+	private int numZombiesBreachedThisWave;
+	private int numZombiesBreachedThisZone;
+	private List<GameObject> openEntrancesForBonusWave;
+	private bool paused;
+	private Placeable placeableBeingPlaced;
+	private bool playedPerfectBounusWave;
+	private Placeable prevSelectedPlaceable;
+	private bool readyForFirstWave;
+	private float refreshPanelTimer;
+	private int scoreThisZone;
+	public Placeable selectedPlaceable;
+	private bool showStore;
+	private Vector3 storeSpringTo;
+	private TwirlEffect twirlEffect;
+	private Vignetting vignette;
+	private bool waitForiTween;
+	public int waveNum;
+	private int waveNumOnDeath;
+	private float zombieBreachTimer;
+	private int zombiesKilledThisZone;
+	public int zoneNum;
+	private ZoneState zoneState;
+
+	// What the missing methods need: the store tabs as the menu has them, the flash sprite and the blood effect.
+	public UISprite storeTabBoosters;
+	public UISprite storeTabGems;
+	public UISprite storeTabElites;
+	public UISprite storeTabItems;
+	public float lastGemsPanelX = -365f;
+	public float lastItemsPanelX = -365f;
+	public float lastBoostersPanelX = -365f;
+	public float lastElitesPanelX = -365f;
+	public UISprite flashSprite;
+	public Transform bloodSplatEffect;
+	private Queue<ToastMessage> toastQ = new Queue<ToastMessage>();
+
 	
 	public void OnCommand( GameCommandEnum command, int param ) {
 		if ( command == GameCommandEnum.EnterMainMenu ) {
@@ -489,4 +791,133 @@ private void FingerGestures_OnFingerTap(int fingerIndex, Vector2 fingerPos) {
 	}
 
 }
+
+	private void OnEnable()
+	{
+		FingerGestures.OnFingerDown += FingerGestures_OnFingerDown;
+		FingerGestures.OnFingerUp += FingerGestures_OnFingerUp;
+		FingerGestures.OnFingerLongPress += FingerGestures_OnFingerLongPress;
+		FingerGestures.OnFingerTap += FingerGestures_OnFingerTap;
+		FingerGestures.OnFingerSwipe += FingerGestures_OnFingerSwipe;
+		FingerGestures.OnFingerDragBegin += FingerGestures_OnFingerDragBegin;
+		FingerGestures.OnFingerDragMove += FingerGestures_OnFingerDragMove;
+		FingerGestures.OnFingerDragEnd += FingerGestures_OnFingerDragEnd;
+		AppManager.instance.onGemTransaction += onGemTransaction;
+	}
+
+	private void OnDisable()
+	{
+		FingerGestures.OnFingerDown -= FingerGestures_OnFingerDown;
+		FingerGestures.OnFingerUp -= FingerGestures_OnFingerUp;
+		FingerGestures.OnFingerLongPress -= FingerGestures_OnFingerLongPress;
+		FingerGestures.OnFingerTap -= FingerGestures_OnFingerTap;
+		FingerGestures.OnFingerSwipe -= FingerGestures_OnFingerSwipe;
+		FingerGestures.OnFingerDragBegin -= FingerGestures_OnFingerDragBegin;
+		FingerGestures.OnFingerDragMove -= FingerGestures_OnFingerDragMove;
+		FingerGestures.OnFingerDragEnd -= FingerGestures_OnFingerDragEnd;
+		if (AppManager.instance) {
+			AppManager.instance.onGemTransaction -= onGemTransaction;
+		}
+	}
+
+	// Fast forward doubles the game's speed; updateButton shows it on the speed button, playSound clicks.
+	void changeSpeed(bool fast, bool updateButton, bool playSound = false)
+	{
+		Time.timeScale = fast ? 2f : 1f;
+		if (updateButton) {
+			UISprite sprite = speedButton.GetComponentInChildren<UISprite>();
+			if (sprite) {
+				sprite.spriteName = fast ? "FastForward_On" : "FastForward_Off";
+			}
+		}
+		if (playSound) {
+			AudioController.Play("fastForward");
+		}
+	}
+
+	public void DeselectCurrentSelection()
+	{
+		if (selectedPlaceable) {
+			selectedPlaceable.deselect();
+			prevSelectedPlaceable = selectedPlaceable;
+			selectedPlaceable = null;
+			TweenAlpha.Begin(defPanel.gameObject, 0.15f, 1.0f);
+			TweenAlpha.Begin(trapPanel.gameObject, 0.15f, 1.0f);
+			TweenAlpha.Begin(trapChargePanel.gameObject, 0.1f, 1.0f);
+			TweenAlpha.Begin(powerChargePanel.gameObject, 0.1f, 1.0f);
+			TweenAlpha.Begin(powerPanel.gameObject, 0.15f, 1.0f);
+			TweenAlpha.Begin(powerLabelPanel.gameObject, 0.15f, 1.0f);
+			TweenAlpha.Begin(trapLabelPanel.gameObject, 0.15f, 1.0f);
+			TweenAlpha.Begin(shieldPanel.gameObject, 0.15f, 1.0f);
+		}
+	}
+
+	// A full-screen flash of the colour at alpha a, fading out over time seconds.
+	public void doFlash(float r, float g, float b, float a, float time)
+	{
+		flashSprite.gameObject.SetActive(true);
+		flashSprite.color = new Color(r, g, b, a);
+		TweenAlpha.Begin(flashSprite.gameObject, time, 0f);
+	}
+
+	public void playGlobalBloodSplat(Vector3 pos)
+	{
+		PoolManager.Pools["Pool_Standard"].SpawnEffect(bloodSplatEffect, pos, Quaternion.identity, true);
+	}
+
+	private IEnumerator FadeOutConfirmPanel()
+	{
+		TweenAlpha.Begin(confirmPanel.gameObject, 0.3f, 0f);
+		yield return new WaitForSeconds(0.3f);
+		confirmPanel.gameObject.SetActive(false);
+	}
+
+	void saveStoreTabPosition()
+	{
+		if( NGUI_SubStorePanel == storePanelElites )
+		{
+			lastElitesPanelX = NGUI_SubStorePanel.transform.localPosition.x;
+		}
+		if( NGUI_SubStorePanel == storePanelGems )
+		{
+			lastGemsPanelX = NGUI_SubStorePanel.transform.localPosition.x;
+		}
+		if( NGUI_SubStorePanel == storePanelBoosters )
+		{
+			lastBoostersPanelX = NGUI_SubStorePanel.transform.localPosition.x;
+		}
+		if( NGUI_SubStorePanel == storePanelItems )
+		{
+			lastItemsPanelX = NGUI_SubStorePanel.transform.localPosition.x;
+		}
+	}
+
+	void storeTabSwitch()
+	{
+		storeTabBoosters.spriteName = "StoreIcon_Tab_Default";
+		storeTabGems.spriteName = "StoreIcon_Tab_Default";
+		storeTabElites.spriteName = "StoreIcon_Tab_Default";
+		storeTabItems.spriteName = "StoreIcon_Tab_Default";
+
+		if( NGUI_SubStorePanel == storePanelElites )
+		{
+			storeTabElites.spriteName = "StoreIcon_Tab_Pushed";
+			SpringPanel.Begin( storePanelElites.gameObject, new Vector3( lastElitesPanelX, 349.54f, -60.59f ), 1000 );
+		}
+		if( NGUI_SubStorePanel == storePanelGems )
+		{
+			storeTabGems.spriteName = "StoreIcon_Tab_Pushed";
+			SpringPanel.Begin( storePanelGems.gameObject, new Vector3( lastGemsPanelX, 349.54f, -60.59f ), 1000 );
+		}
+		if( NGUI_SubStorePanel == storePanelBoosters )
+		{
+			storeTabBoosters.spriteName = "StoreIcon_Tab_Pushed";
+			SpringPanel.Begin( storePanelBoosters.gameObject, new Vector3( lastBoostersPanelX, 349.54f, -60.59f ), 1000 );
+		}
+		if( NGUI_SubStorePanel == storePanelItems )
+		{
+			storeTabItems.spriteName = "StoreIcon_Tab_Pushed";
+			SpringPanel.Begin( storePanelItems.gameObject, new Vector3( lastItemsPanelX, 349.54f, -60.59f ), 1000 );
+		}
+	}
 }

@@ -45,7 +45,7 @@ public class Placeable : MonoBehaviour{
 	
 	public virtual bool canSelect(){
 		if(GameManager.instance.tutorial.gameObject.activeSelf){
-			if(GameManager.instance.tutorial.state >= Tutorial.Step.TurretsExplain)
+			if(GameManager.instance.tutorial.state >= Tutorial.State.WaitingForBatterSelection)
 				return true;
 			else
 				return false;

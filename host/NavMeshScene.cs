@@ -1,0 +1,315 @@
+using System.Reflection;
+using UnityEngine;
+using static ReKillers.Host.SceneBuilder;
+using Command = GameManager.GameCommandEnum;
+
+namespace ReKillers.Host
+{
+	// navMeshScene: the house and what the code finds by path, the cameras, GameManager with blank objects for its references,
+	// its panels (inactive until a state shows them), a button named after each command a panel offers, and Pool_Standard with
+	// the prefabs a night spawns, in the fewest plain values.
+	public static class NavMeshScene
+	{
+		const int FloorLayer = 15;
+
+		public static void Build()
+		{
+			SpawnPool pool = PoolManager.Pools.Create("Pool_Standard");
+			House();
+			GameManager gm = Add<GameManager>("GameManager");
+			Transform root = gm.transform;
+			Cameras(gm);
+			Panels(gm, root);
+			Hud(gm, root);
+			gm.tutorial = Add<Tutorial>("Tutorial", root, false);
+			gm.tutorial.instructionsBackground = Add<UISprite>("instructionsBackground", root, false);
+			gm.tutorial.instructionsBackground.gameObject.AddComponent<UIAnchor>();
+			gm.tutorial.instructions = Add<UILabel>("instructions", root, false);
+			gm.tutorial.arrow = Add<UISprite>("arrow", root, false);
+			gm.tutorial.arrow.gameObject.AddComponent<UIAnchor>();
+			gm.tutorial.arrow.gameObject.AddComponent<SwayForever>();
+			Fill(gm.tutorial);
+			gm.tutorial.tutorialSteps = gm.tutorial.gameObject.AddComponent<TutorialSteps>();
+			gm.tutorial.pauseTrigger = gm.tutorial.gameObject.AddComponent<WavePauser>();
+			gm.titleMessage = Add<iTweenTitle>("titleMessage", root);
+			Fill(gm.titleMessage);
+			gm.zoneOcclusions = new GameManager.OcclusionList[GameDefs.zones.Length];
+			gm.roofs = new GameObject[GameDefs.zones.Length];
+			for (int i = 0; i < GameDefs.zones.Length; i++)
+			{
+				gm.zoneOcclusions[i] = new GameManager.OcclusionList { renderers = new Renderer[0] };
+				gm.roofs[i] = Blank("Roof" + i, root);
+			}
+			gm.zombieSpawnerPrefab = Blank("ZombieSpawner", root);
+			gm.zombieSpawnerPrefab.AddComponent<ZombieSpawner>();
+			gm.rangeMesh = Blank("rangeMesh", root, false);
+			gm.rangeMesh.AddComponent<MeshFilter>();
+			gm.rangeMesh.AddComponent<MeshRenderer>();
+			Add<HealthBarManager>("HealthBarManager");
+			Fill(gm);
+			gm.gameObject.AddComponent<ToastPrinter>().toastLabel = gm.toastLabel;
+			Defenders(gm, pool);
+			Zombie(GameDefs.ZombieType.MaleGeneric, gm, pool);
+			Zombie(GameDefs.ZombieType.FemaleGeneric, gm, pool);
+			gm.moneyLabel.text = gm.scoreLabel.text = "0";
+			foreach (FieldInfo field in typeof(GameManager).GetFields())
+			{
+				object value = field.GetValue(gm);
+				if (field.FieldType == typeof(Transform))
+				{
+					pool.Add((Transform)value);
+				}
+				// The HUD's widgets say when they unlock.
+				if ((value is UIWidget || value is UIButton) && !((Component)value).GetComponent<ZoneWaveUnlock>())
+				{
+					((Component)value).gameObject.AddComponent<ZoneWaveUnlock>();
+				}
+			}
+			pool.Add(gm.zombieSpawnerPrefab.transform);
+			Finish();
+		}
+
+		// The house: zones, spawners, entrances, cinematic points, the closet, the ground and a floor for night 1.
+		static void House()
+		{
+			Transform zones = Blank("Nav_Zones").transform;
+			foreach (GameDefs.ZoneDef zone in GameDefs.zoneDefs)
+			{
+				Blank(zone.zoneName, zones);
+			}
+			Transform spawners = Blank("Nav_Spawners").transform;
+			foreach (string name in new[] { "Front", "Tutorial", "IntroCinema1", "IntroCinema2", "IntroCinema3" })
+			{
+				Blank("Spawner_" + name, spawners).transform.position = new Vector3(0f, 0f, -30f);
+			}
+			Transform entrances = Blank("Nav_Entrances").transform;
+			foreach (string name in new[] { "Entry1", "SouthBedroom1" })
+			{
+				EntranceInfo entrance = Add<EntranceInfo>("Entrance_" + name, entrances);
+				entrance.transform.position = new Vector3(0f, 0f, -10f);
+				entrance.interior = Blank("interior", entrance.transform);
+				entrance.interior.transform.position = new Vector3(0f, 0f, -6f);
+				entrance.stairTargets = new[] { Blank("stairs", entrance.transform) };
+				entrance.stairTargets[0].transform.position = new Vector3(0f, 0f, 2f);
+				Fill(entrance);
+			}
+			Transform cinematics = Blank("Nav_Cinematics").transform;
+			foreach (string name in new[] { "BonusWave", "Stairs", "Tutorial", "Zombies1", "CIN_SecurityCam", "Cin_IntroFrontDoor",
+				"Cin_BilliardWindow", "Cin_LoungeWindow", "Cin_DiningWindow", "Cin_Bedroom", "Cin_FrontPatio", "Cin_Garage" })
+			{
+				Blank(name, cinematics);
+			}
+			Blank("ClosetTarget").transform.position = new Vector3(0f, 0f, 8f);
+			GameObject ground = Blank("GroundPlane");
+			ground.layer = LayerMask.NameToLayer("GroundPlane");
+			ground.AddComponent<BoxCollider>().size = new Vector3(200f, 0.1f, 200f);
+			GameObject floor = Blank("Floor");
+			floor.layer = FloorLayer;
+			floor.transform.position = new Vector3(0f, -1f, 0f);
+			floor.AddComponent<BoxCollider>().size = new Vector3(20f, 0.1f, 20f);
+		}
+
+		static void Cameras(GameManager gm)
+		{
+			gm.mainCam = Add<Camera>("MainCamera");
+			GameObject main = gm.mainCam.gameObject;
+			main.tag = "MainCamera";
+			main.AddComponent<GameCamera>();
+			main.AddComponent<Vignetting>();
+			main.AddComponent<GrayscaleEffect>();
+			main.AddComponent<TwirlEffect>();
+			main.AddComponent<NoiseEffect>();
+			main.AddComponent<Fisheye>();
+			main.AddComponent<AudioListener>();
+			Fill(main.GetComponent<GameCamera>());
+			gm.cinemaCam = Add<Camera>("cinemaCam", null, false);
+			gm.cinemaCam.gameObject.AddComponent<AudioListener>();
+			foreach (string name in new[] { "NGUI_AwardMenuCamera", "NGUI_BonusWaveCamera", "NGUI_PauseMenuCamera" })
+			{
+				typeof(GameManager).GetField(name).SetValue(gm, Add<Camera>(name, gm.transform, false));
+			}
+		}
+
+		static void Panels(GameManager gm, Transform root)
+		{
+			gm.confirmPanel = Add<UIPanel>("confirmPanel", root, false);
+			gm.confirmButton = Button<GameCommand>("confirmButton", gm.confirmPanel.transform).GetComponent<UIButton>();
+			gm.cancelButton = Button<GameCommand>("cancelButton", gm.confirmPanel.transform).GetComponent<UIButton>();
+			gm.confirmButtonText = Add<UILabel>("confirmButtonText", gm.confirmButton.transform);
+			gm.cancelButtonText = Add<UILabel>("cancelButtonText", gm.cancelButton.transform);
+			gm.confirmationMessage = Add<UILabel>("confirmationMessage", gm.confirmPanel.transform);
+			gm.okPanel = Add<UIPanel>("okPanel", root, false);
+			gm.okMessage = Add<UILabel>("okMessage", gm.okPanel.transform);
+			Buttons(gm.okPanel, Command.OKPressed);
+			gm.NGUI_PausePanel = Add<UIPanel>("NGUI_PausePanel", root, false);
+			gm.pauseQuitLabel = Add<UILabel>("pauseQuitLabel", gm.NGUI_PausePanel.transform);
+			Buttons(gm.NGUI_PausePanel, Command.ResumeGame, Command.RestartGame, Command.ExitGame, Command.Store);
+			gm.NGUI_StorePanel = Add<UIPanel>("NGUI_StorePanel", root, false);
+			gm.NGUI_StorePanel.gameObject.AddComponent<UIAnchor>();
+			Buttons(gm.NGUI_StorePanel, Command.CloseStore, Command.SwitchToGemsPanel, Command.SwitchToElitesPanel,
+				Command.SwitchToBoostersPanel, Command.SwitchToItemsPanel);
+			gm.NGUI_SubStorePanel = gm.storePanelGems = Add<UIPanel>("storePanelGems", gm.NGUI_StorePanel.transform);
+			gm.storePanelElites = Add<UIPanel>("storePanelElites", gm.NGUI_StorePanel.transform, false);
+			gm.storePanelBoosters = Add<UIPanel>("storePanelBoosters", gm.NGUI_StorePanel.transform, false);
+			gm.storePanelItems = Add<UIPanel>("storePanelItems", gm.NGUI_StorePanel.transform, false);
+			gm.scoreTablePanel = Add<UIPanel>("scoreTablePanel", root, false);
+			Fill(gm.scoreTablePanel.gameObject.AddComponent<ScoreTablePanel>());
+			Buttons(gm.scoreTablePanel, Command.CloseScoreTable);
+			gm.NGUI_AwardPanel = Add<UIPanel>("NGUI_AwardPanel", root, false);
+			gm.NGUI_AwardPanel.gameObject.AddComponent<UIAnchor>();
+			Buttons(gm.NGUI_AwardPanel, Command.NextAwardScreen);
+			gm.NGUI_ZoneCompletePanel = Add<UIPanel>("NGUI_ZoneCompletePanel", root, false);
+			Fill(gm.NGUI_ZoneCompletePanel.gameObject.AddComponent<ZoneWonPanel>());
+			gm.NGUI_GemBonusPanel = Add<UIPanel>("NGUI_GemBonusPanel", root, false);
+			Fill(gm.NGUI_GemBonusPanel.gameObject.AddComponent<GemBonusPanel>());
+			gm.NGUI_ZoneLostPanel = Add<UIPanel>("NGUI_ZoneLostPanel", root, false);
+			Fill(gm.NGUI_ZoneLostPanel.gameObject.AddComponent<ZoneLostPanel>());
+			foreach (string name in new[] { "NGUI_ZoneContinuePanel", "NGUI_WaveSaverPanel", "NGUI_UpgradePanel", "signPanel" })
+			{
+				typeof(GameManager).GetField(name).SetValue(gm, Add<UIPanel>(name, root, false));
+			}
+			gm.nightTitlePanel = Add<NightTitlePanel>("nightTitlePanel", root, false);
+			gm.nightTitlePanel.mainPanel = Add<UIPanel>("mainPanel", gm.nightTitlePanel.transform);
+			gm.nightTitlePanel.nightLabel = Add<UILabel>("nightLabel", gm.nightTitlePanel.mainPanel.transform);
+			Fill(gm.nightTitlePanel);
+			gm.gameWonPanel = Add<GameWonPanel>("gameWonPanel", root, false);
+			Fill(gm.gameWonPanel);
+			gm.flashSprite = Add<UISprite>("flashSprite", root, false);
+		}
+
+		// The HUD: its panels with their grids, the call wave, pause and speed buttons, and the ReKiller, trap and power buttons.
+		static void Hud(GameManager gm, Transform root)
+		{
+			foreach (string name in new[] { "defPanel", "shieldPanel", "trapPanel", "trapLabelPanel", "trapChargePanel", "powerPanel",
+				"powerLabelPanel", "powerChargePanel" })
+			{
+				UIPanel panel = Add<UIPanel>(name, root);
+				panel.gameObject.AddComponent<UIGrid>();
+				typeof(GameManager).GetField(name).SetValue(gm, panel);
+			}
+			gm.callWaveButton = Button<GameCommand>("CallWave", root).GetComponent<UIButton>();
+			gm.callWaveButton.GetComponent<GameCommand>().command = Command.CallWave;
+			gm.pauseButton = Button<GameCommand>("EnterPauseMenu", root).GetComponent<UIButton>();
+			gm.pauseButton.GetComponent<GameCommand>().command = Command.EnterPauseMenu;
+			gm.speedButton = Button<GameCommand>("ToggleSpeed", root).GetComponent<UIButton>();
+			gm.speedButton.GetComponent<GameCommand>().command = Command.ToggleSpeed;
+			gm.speedButton.gameObject.AddComponent<UISprite>();
+			gm.trapButtons = new PlaceableButton[3];
+			gm.powerButtons = new PlaceableButton[3];
+			gm.trapChargeButtons = new ChargeIcon[3];
+			gm.powerChargeButtons = new ChargeIcon[3];
+			gm.trapLabels = new UILabel[3];
+			gm.powerLabels = new UILabel[3];
+			for (int i = 0; i < 3; i++)
+			{
+				gm.trapButtons[i] = Button<PlaceableButton>("Trap" + (i + 1), gm.trapPanel.transform);
+				gm.powerButtons[i] = Button<PlaceableButton>("Power" + (i + 1), gm.powerPanel.transform);
+				gm.trapChargeButtons[i] = Charge("TrapCharge" + (i + 1), gm.trapChargePanel.transform);
+				gm.powerChargeButtons[i] = Charge("PowerCharge" + (i + 1), gm.powerChargePanel.transform);
+				gm.trapLabels[i] = Add<UILabel>("TrapCount" + (i + 1), gm.trapLabelPanel.transform);
+				gm.powerLabels[i] = Add<UILabel>("PowerCount" + (i + 1), gm.powerLabelPanel.transform);
+			}
+			foreach (string name in new[] { "upgradeButton", "sellButton", "boosterButton" })
+			{
+				typeof(GameManager).GetField(name).SetValue(gm, Add<BoxCollider>(name, root).gameObject.AddComponent<UIButton>());
+			}
+			gm.shieldSprite = Add<UISprite>("shieldSprite", root);
+			gm.shieldSprite.gameObject.AddComponent<PunchForever>().enabled = false;
+			gm.rageLabel = Add<UILabel>("rageLabel", root);
+			gm.rageLabel.gameObject.AddComponent<TweenAlpha>().enabled = false;
+			gm.rageFillShield = Add<UISprite>("rageFillShield", root);
+			gm.rageFillShield.gameObject.AddComponent<TweenAlpha>().enabled = false;
+			gm.mobStopperLabel = Add<UILabel>("mobStopperLabel", root, false);
+			gm.mobStopperLabel.gameObject.AddComponent<UIFollowTarget>();
+		}
+
+		// Two kinds of ReKiller, each with a button on the HUD and its four levels: cost, upgrade cost, damage, interval, range.
+		static void Defenders(GameManager gm, SpawnPool pool)
+		{
+			SimpleDefender batter = Defender("Defender_Batter", 100, 75, 25f, 1f, 3f, gm, pool);
+			SimpleDefender handgun = Defender("Defender_Handgun", 150, 100, 10f, 0.5f, 6f, gm, pool);
+			gm.defButtons = new PlaceableButton[] { DefenderButton("Batter", batter, gm), DefenderButton("Handgun", handgun, gm) };
+			gm.defShieldSprites = new UISprite[] { Add<UISprite>("BatterShield", gm.shieldPanel.transform), Add<UISprite>("HandgunShield", gm.shieldPanel.transform) };
+		}
+
+		static SimpleDefender Defender(string name, int cost, int upgradeCost, float damage, float interval, float range, GameManager gm, SpawnPool pool)
+		{
+			GameObject go = Blank(name, gm.transform);
+			go.AddComponent<Animation>();
+			go.AddComponent<HealthBar>();
+			SimpleDefender defender = go.AddComponent<SimpleDefender>();
+			defender.aimY = go.GetComponent<SmoothLookAtConstraint>();
+			defender.costBase = cost;
+			defender.costUpgrade = upgradeCost;
+			defender.hitParticleEffect = gm.bloodSplatEffect;
+			defender.levels = new SimpleDefender.DefenderLevel[4];
+			for (int level = 0; level < 4; level++)
+			{
+				var l = new SimpleDefender.DefenderLevel();
+				l.levelName = "Level " + (level + 1);
+				l.damageAmount = damage * (level + 1);
+				l.damageInterval = interval;
+				l.damageRange = range + level;
+				l.animAttackNames = new[] { "Attack" };
+				l.animIdleName = "Idle";
+				l.muzzleFlashTransforms = new Transform[0];
+				l.visibleTransforms = new Transform[0];
+				l.salePrice = (cost + upgradeCost * level) / 2;
+				defender.levels[level] = l;
+			}
+			pool.Add(go.transform);
+			return defender;
+		}
+
+		static PlaceableButton DefenderButton(string name, SimpleDefender prefab, GameManager gm)
+		{
+			PlaceableButton button = Button<PlaceableButton>(name, gm.defPanel.transform);
+			button.placeablePrefab = prefab;
+			button.gameObject.AddComponent<ZoneWaveUnlock>();
+			return button;
+		}
+
+		// A zombie of one type, found by the spawners as "Zombie_<type>": health, damage and speed.
+		static void Zombie(GameDefs.ZombieType type, GameManager gm, SpawnPool pool)
+		{
+			GameObject go = Blank("Zombie_" + type, gm.transform);
+			go.tag = "zombie";
+			go.AddComponent<Animation>();
+			go.AddComponent<HealthBar>();
+			SimpleSeeker zombie = go.AddComponent<SimpleSeeker>();
+			zombie.agent = go.GetComponent<NavMeshAgent>();
+			zombie.hitParticleEffect = gm.bloodSplatEffect;
+			zombie.killScore = 100;
+			zombie.killPrice = 10;
+			var level = new SimpleSeeker.SeekerLevel();
+			level.type = type;
+			level.healthAmount = 100f;
+			level.damageAmount = 10f;
+			level.damageInterval = 1f;
+			level.animAttackNames = new[] { "Attack" };
+			level.animDeathNames = new[] { "Death" };
+			level.animMoveNames = new[] { "Walk" };
+			level.soundAttackNames = new string[0];
+			level.visibleTransforms = new Transform[0];
+			level.agentSpeed = 2f;
+			zombie.levels = new[] { level };
+			pool.Add(go.transform);
+		}
+
+		static ChargeIcon Charge(string name, Transform parent)
+		{
+			ChargeIcon icon = Add<ChargeIcon>(name, parent);
+			icon.gameObject.AddComponent<BoxCollider>();
+			Fill(icon);
+			return icon;
+		}
+
+		static void Buttons(UIPanel panel, params Command[] commands)
+		{
+			foreach (Command command in commands)
+			{
+				Button<GameCommand>(command.ToString(), panel.transform).command = command;
+			}
+		}
+	}
+}

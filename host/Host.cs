@@ -31,6 +31,12 @@ namespace ReKillers.Host
 				case "tap":
 					Tap(words[1]);
 					break;
+				case "drag":
+					Drag(words[1], Number(words[2]), Number(words[3]));
+					break;
+				case "touch":
+					FingerGestures.Tap(ScreenPoint(Number(words[1]), Number(words[2])));
+					break;
 				case "slide":
 					Slide(words[1], Number(words[2]));
 					break;
@@ -65,6 +71,25 @@ namespace ReKillers.Host
 			}
 			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			return true;
+		}
+
+		// Presses the named button as UICamera would, then drags a finger from the bottom of the screen to the ground point X,Z and lets go.
+		public static void Drag(string name, float x, float z)
+		{
+			GameObject target = GameObject.Find(name);
+			if (target == null || (target.collider != null && !target.collider.enabled))
+			{
+				Engine.Log("nothing to press: " + name);
+				return;
+			}
+			target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			FingerGestures.Drag(new Vector2(UnityEngine.Screen.width / 2f, 0f), ScreenPoint(x, z), 10);
+			target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		}
+
+		static Vector2 ScreenPoint(float x, float z)
+		{
+			return Camera.main.WorldToScreenPoint(new Vector3(x, 0f, z));
 		}
 
 		public static void Slide(string name, float value)

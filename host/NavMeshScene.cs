@@ -44,7 +44,7 @@ namespace ReKillers.Host
 			gm.zombieSpawnerPrefab.AddComponent<ZombieSpawner>();
 			gm.rangeMesh = Blank("rangeMesh", root, false);
 			gm.rangeMesh.AddComponent<MeshFilter>();
-			gm.rangeMesh.AddComponent<MeshRenderer>();
+			gm.rangeMesh.AddComponent<MeshRenderer>().sharedMaterial = new Material();
 			Add<HealthBarManager>("HealthBarManager");
 			Fill(gm);
 			gm.gameObject.AddComponent<ToastPrinter>().toastLabel = gm.toastLabel;
@@ -105,7 +105,7 @@ namespace ReKillers.Host
 			ground.AddComponent<BoxCollider>().size = new Vector3(200f, 0.1f, 200f);
 			GameObject floor = Blank("Floor");
 			floor.layer = FloorLayer;
-			floor.transform.position = new Vector3(0f, -1f, 0f);
+			floor.transform.position = new Vector3(0f, -0.5f, 0f);
 			floor.AddComponent<BoxCollider>().size = new Vector3(20f, 0.1f, 20f);
 		}
 
@@ -164,7 +164,8 @@ namespace ReKillers.Host
 			Fill(gm.NGUI_GemBonusPanel.gameObject.AddComponent<GemBonusPanel>());
 			gm.NGUI_ZoneLostPanel = Add<UIPanel>("NGUI_ZoneLostPanel", root, false);
 			Fill(gm.NGUI_ZoneLostPanel.gameObject.AddComponent<ZoneLostPanel>());
-			foreach (string name in new[] { "NGUI_ZoneContinuePanel", "NGUI_WaveSaverPanel", "NGUI_UpgradePanel", "signPanel" })
+			UpgradePanel(gm, root);
+			foreach (string name in new[] { "NGUI_ZoneContinuePanel", "NGUI_WaveSaverPanel", "signPanel" })
 			{
 				typeof(GameManager).GetField(name).SetValue(gm, Add<UIPanel>(name, root, false));
 			}
@@ -187,12 +188,9 @@ namespace ReKillers.Host
 				panel.gameObject.AddComponent<UIGrid>();
 				typeof(GameManager).GetField(name).SetValue(gm, panel);
 			}
-			gm.callWaveButton = Button<GameCommand>("CallWave", root).GetComponent<UIButton>();
-			gm.callWaveButton.GetComponent<GameCommand>().command = Command.CallWave;
-			gm.pauseButton = Button<GameCommand>("EnterPauseMenu", root).GetComponent<UIButton>();
-			gm.pauseButton.GetComponent<GameCommand>().command = Command.EnterPauseMenu;
-			gm.speedButton = Button<GameCommand>("ToggleSpeed", root).GetComponent<UIButton>();
-			gm.speedButton.GetComponent<GameCommand>().command = Command.ToggleSpeed;
+			gm.callWaveButton = CommandButton(Command.CallWave, root);
+			gm.pauseButton = CommandButton(Command.EnterPauseMenu, root);
+			gm.speedButton = CommandButton(Command.ToggleSpeed, root);
 			gm.speedButton.gameObject.AddComponent<UISprite>();
 			gm.trapButtons = new PlaceableButton[3];
 			gm.powerButtons = new PlaceableButton[3];
@@ -209,16 +207,8 @@ namespace ReKillers.Host
 				gm.trapLabels[i] = Add<UILabel>("TrapCount" + (i + 1), gm.trapLabelPanel.transform);
 				gm.powerLabels[i] = Add<UILabel>("PowerCount" + (i + 1), gm.powerLabelPanel.transform);
 			}
-			foreach (string name in new[] { "upgradeButton", "sellButton", "boosterButton" })
-			{
-				typeof(GameManager).GetField(name).SetValue(gm, Add<BoxCollider>(name, root).gameObject.AddComponent<UIButton>());
-			}
 			gm.shieldSprite = Add<UISprite>("shieldSprite", root);
 			gm.shieldSprite.gameObject.AddComponent<PunchForever>().enabled = false;
-			gm.rageLabel = Add<UILabel>("rageLabel", root);
-			gm.rageLabel.gameObject.AddComponent<TweenAlpha>().enabled = false;
-			gm.rageFillShield = Add<UISprite>("rageFillShield", root);
-			gm.rageFillShield.gameObject.AddComponent<TweenAlpha>().enabled = false;
 			gm.mobStopperLabel = Add<UILabel>("mobStopperLabel", root, false);
 			gm.mobStopperLabel.gameObject.AddComponent<UIFollowTarget>();
 		}
@@ -289,11 +279,51 @@ namespace ReKillers.Host
 			level.animAttackNames = new[] { "Attack" };
 			level.animDeathNames = new[] { "Death" };
 			level.animMoveNames = new[] { "Walk" };
-			level.soundAttackNames = new string[0];
+			level.soundAttackNames = new[] { "zombieAttack" };
 			level.visibleTransforms = new Transform[0];
 			level.agentSpeed = 2f;
 			zombie.levels = new[] { level };
 			pool.Add(go.transform);
+		}
+
+		// The panel over a selected ReKiller: upgrade, sell, help and the booster ring, with their labels.
+		static void UpgradePanel(GameManager gm, Transform root)
+		{
+			gm.NGUI_UpgradePanel = Add<UIPanel>("NGUI_UpgradePanel", root, false);
+			Transform panel = gm.NGUI_UpgradePanel.transform;
+			gm.upgradeButton = CommandButton(Command.UpgradeDefender, panel);
+			gm.sellButton = CommandButton(Command.RelieveDefender, panel);
+			gm.boosterButton = CommandButton(Command.ToggleBoosterRing, panel);
+			CommandButton(Command.DefenderHelp, panel);
+			foreach (string name in new[] { "costToUpgradeLabel", "costToSellLabel", "statsLabel", "statsValueLabel", "boosterLabel",
+				"helpSellLabel", "helpUpgradeLabel", "helpBoosterLabel", "rageLabel" })
+			{
+				typeof(GameManager).GetField(name).SetValue(gm, Add<UILabel>(name, panel));
+			}
+			foreach (string name in new[] { "statsBackground", "lockSprite", "boosterSprite", "sellButtonBackground", "upgradeButtonBackground",
+				"boosterTutorialArrow", "rageFillShield" })
+			{
+				typeof(GameManager).GetField(name).SetValue(gm, Add<UISprite>(name, panel));
+			}
+			gm.rageLabel.gameObject.AddComponent<TweenAlpha>().enabled = false;
+			gm.rageFillShield.gameObject.AddComponent<TweenAlpha>().enabled = false;
+			gm.boosterButtonNone = Button<BoosterButton>("BoosterOff", panel).GetComponent<UIButton>();
+			GameDefs.BoosterType[] ring = { GameDefs.BoosterType.Armor, GameDefs.BoosterType.Health, GameDefs.BoosterType.Rage,
+				GameDefs.BoosterType.Money, GameDefs.BoosterType.Points, GameDefs.BoosterType.Damage };
+			gm.boosterButtons = new UIButton[ring.Length];
+			for (int i = 0; i < ring.Length; i++)
+			{
+				BoosterButton button = Button<BoosterButton>("Booster" + ring[i], panel);
+				button.boosterType = ring[i];
+				gm.boosterButtons[i] = button.GetComponent<UIButton>();
+			}
+		}
+
+		static UIButton CommandButton(Command command, Transform parent)
+		{
+			GameCommand button = Button<GameCommand>(command.ToString(), parent);
+			button.command = command;
+			return button.GetComponent<UIButton>();
 		}
 
 		static ChargeIcon Charge(string name, Transform parent)

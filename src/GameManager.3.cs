@@ -404,7 +404,7 @@ public partial class GameManager : MonoBehaviour
 		{
 			PlayerPrefsX.SetBool("TIP_HelpUpgradeLabel", true);
 			PoolManager.Pools["Pool_Standard"].SpawnEffect(upgradeEffect, selectedPlaceable.transform.position + new Vector3(0,0.5f,0), transform.rotation);
-			currentMoney += selectedPlaceable.getUpgradeCost( ); syncUI( immediate: true );
+			currentMoney -= selectedPlaceable.getUpgradeCost( ); syncUI( immediate: true );
 			selectedPlaceable.upgrade( );
 			if( onDefenderUpgraded != null )
 				onDefenderUpgraded.Invoke( selectedPlaceable.GetComponent<SimpleDefender>() );

@@ -52,6 +52,9 @@ namespace ReKillers.Host
 			Zombie(GameDefs.ZombieType.MaleGeneric, gm, pool);
 			Zombie(GameDefs.ZombieType.FemaleGeneric, gm, pool);
 			gm.moneyLabel.text = gm.scoreLabel.text = "0";
+			gm.lightPulseEffect.gameObject.AddComponent<Light>();
+			gm.lightPulseEffect.gameObject.AddComponent<LightPulse>();
+			gm.gib.gameObject.AddComponent<Rigidbody>();
 			foreach (FieldInfo field in typeof(GameManager).GetFields())
 			{
 				object value = field.GetValue(gm);

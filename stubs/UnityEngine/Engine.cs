@@ -29,7 +29,7 @@ namespace UnityEngine
 		// Destroys every object and forgets scenes, time, invokes and the loaded PlayerPrefs (they are read again on next use).
 		public static void Reset()
 		{
-			foreach (GameObject go in objects.Where(o => o.transform.parent == null).ToArray())
+			foreach (GameObject go in objects.Where(o => o.transform.parent == null).Reverse().ToArray())
 			{
 				DestroyNow(go);
 			}

@@ -41,11 +41,14 @@ namespace ReKillers.Tests
 			return log.Any(l => l.Contains(text));
 		}
 
+		// A script's exception is logged, as Unity does, and fails the test here.
 		public void Dispose()
 		{
+			string error = log.FirstOrDefault(l => l.Contains("Exception:"));
 			Engine.Reset();
 			Engine.Log = Console.WriteLine;
 			File.Delete(prefsPath);
+			Assert.True(error == null, error);
 		}
 	}
 }

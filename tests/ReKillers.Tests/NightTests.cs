@@ -3,12 +3,12 @@ using Xunit;
 
 namespace ReKillers.Tests
 {
-	public class NightTests : HostTest
+	public abstract class NightTest : HostTest
 	{
-		GameManager game;
+		protected GameManager game;
 
 		// Continues the saved night (or replays one) from the main menu, as a player would.
-		void StartNight(int zone = 0, int wave = 0, int money = 300, int replayNight = -1)
+		protected void StartNight(int zone = 0, int wave = 0, int money = 300, int replayNight = -1)
 		{
 			PlayerPrefsX.SetBool("Z1TutorialFinished", true);
 			PlayerPrefsX.SetInt("CurrentZone", zone);
@@ -29,11 +29,14 @@ namespace ReKillers.Tests
 			game = GameManager.instance;
 		}
 
-		string Label(string name)
+		protected string Label(string name)
 		{
 			return GameObject.Find(name).GetComponent<UILabel>().text;
 		}
+	}
 
+	public class NightTests : NightTest
+	{
 		[Fact]
 		public void TheSavedNightStartsWithItsHudAndTheCallWaveStartsTheWave()
 		{

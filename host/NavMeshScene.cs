@@ -15,8 +15,9 @@ namespace ReKillers.Host
 		public static void Build()
 		{
 			SpawnPool pool = PoolManager.Pools.Create("Pool_Standard");
-			House();
+			MinimapZone minimap = House();
 			GameManager gm = Add<GameManager>("GameManager");
+			gm.minimapZones = new[] { minimap };
 			Transform root = gm.transform;
 			Cameras(gm);
 			Panels(gm, root);
@@ -47,7 +48,8 @@ namespace ReKillers.Host
 			gm.rangeMesh.AddComponent<MeshRenderer>().sharedMaterial = new Material();
 			Add<HealthBarManager>("HealthBarManager");
 			Fill(gm);
-			gm.gameObject.AddComponent<ToastPrinter>().toastLabel = gm.toastLabel;
+			Printer(gm.toastLabel, "toast");
+			Printer(gm.titleMessage.label, "title");
 			Defenders(gm, pool);
 			Zombie(GameDefs.ZombieType.MaleGeneric, gm, pool);
 			Zombie(GameDefs.ZombieType.FemaleGeneric, gm, pool);
@@ -72,9 +74,11 @@ namespace ReKillers.Host
 			Finish();
 		}
 
-		// The house: zones, spawners, entrances, cinematic points, the closet, the ground and a floor for night 1.
-		static void House()
+		// The house: zones, spawners, entrances, cinematic points, the closet, the ground and a floor for night 1 with its minimap zone.
+		static MinimapZone House()
 		{
+			MinimapZone minimap = Add<MinimapZone>("Minimap0");
+			minimap.gameObject.AddComponent<UISprite>();
 			Transform zones = Blank("Nav_Zones").transform;
 			foreach (GameDefs.ZoneDef zone in GameDefs.zoneDefs)
 			{
@@ -90,6 +94,7 @@ namespace ReKillers.Host
 			{
 				EntranceInfo entrance = Add<EntranceInfo>("Entrance_" + name, entrances);
 				entrance.transform.position = new Vector3(0f, 0f, -10f);
+				entrance.minimapZone = minimap;
 				entrance.interior = Blank("interior", entrance.transform);
 				entrance.interior.transform.position = new Vector3(0f, 0f, -6f);
 				entrance.stairTargets = new[] { Blank("stairs", entrance.transform) };
@@ -110,6 +115,7 @@ namespace ReKillers.Host
 			floor.layer = FloorLayer;
 			floor.transform.position = new Vector3(0f, -0.5f, 0f);
 			floor.AddComponent<BoxCollider>().size = new Vector3(20f, 0.1f, 20f);
+			return minimap;
 		}
 
 		static void Cameras(GameManager gm)
@@ -216,7 +222,8 @@ namespace ReKillers.Host
 			gm.mobStopperLabel.gameObject.AddComponent<UIFollowTarget>();
 		}
 
-		// Two kinds of ReKiller, each with a button on the HUD and its four levels: cost, upgrade cost, damage, interval, range.
+		// Two kinds of ReKiller, each with a button on the HUD: cost, upgrade cost, damage, interval, range of level 0; levels 1 to 3
+		// hit harder and further, and level 4 is the rage the code switches to (SimpleDefender.StartSpecialAttack).
 		static void Defenders(GameManager gm, SpawnPool pool)
 		{
 			SimpleDefender batter = Defender("Defender_Batter", 100, 75, 25f, 1f, 3f, gm, pool);
@@ -234,9 +241,10 @@ namespace ReKillers.Host
 			defender.aimY = go.GetComponent<SmoothLookAtConstraint>();
 			defender.costBase = cost;
 			defender.costUpgrade = upgradeCost;
+			defender.rageChargeTime = 30f;
 			defender.hitParticleEffect = gm.bloodSplatEffect;
-			defender.levels = new SimpleDefender.DefenderLevel[4];
-			for (int level = 0; level < 4; level++)
+			defender.levels = new SimpleDefender.DefenderLevel[5];
+			for (int level = 0; level < 5; level++)
 			{
 				var l = new SimpleDefender.DefenderLevel();
 				l.levelName = "Level " + (level + 1);
@@ -327,6 +335,13 @@ namespace ReKillers.Host
 			GameCommand button = Button<GameCommand>(command.ToString(), parent);
 			button.command = command;
 			return button.GetComponent<UIButton>();
+		}
+
+		static void Printer(UILabel label, string prefix)
+		{
+			LabelPrinter printer = label.gameObject.AddComponent<LabelPrinter>();
+			printer.label = label;
+			printer.prefix = prefix;
 		}
 
 		static ChargeIcon Charge(string name, Transform parent)

@@ -13,6 +13,7 @@ namespace ReKillers.Host
 		{
 			Engine.RegisterScene("mainScene", MainScene.Build);
 			Engine.RegisterScene("navMeshScene", NavMeshScene.Build);
+			Engine.RegisterScene("trainingScene", TrainingScene.Build);
 			var app = new GameObject("AppManager");
 			app.AddComponent<AppManager>();
 			Engine.LoadScene("mainScene");
@@ -49,6 +50,9 @@ namespace ReKillers.Host
 				case "prefs":
 					Prefs();
 					break;
+				case "alert":
+					Alert(string.Join(" ", words.Skip(1)));
+					break;
 				default:
 					Engine.Log("unknown command: " + words[0]);
 					break;
@@ -60,11 +64,23 @@ namespace ReKillers.Host
 			return float.Parse(word, CultureInfo.InvariantCulture);
 		}
 
-		// Sends OnClick to the active object of that name when its collider (if it has one) is enabled, as UICamera's raycast would.
-		public static bool Tap(string name)
+		// The active object of that name, when UICamera's raycast would reach it: its collider (if it has one) is enabled and no
+		// cooldown's ChargeIcon over it blocks it.
+		static GameObject Pressable(string name)
 		{
 			GameObject target = GameObject.Find(name);
-			if (target == null || (target.collider != null && !target.collider.enabled))
+			if (target == null || (target.collider != null && !target.collider.enabled)
+				|| target.GetComponentsInChildren<ChargeIcon>().Any(c => c.collider.enabled))
+			{
+				return null;
+			}
+			return target;
+		}
+
+		public static bool Tap(string name)
+		{
+			GameObject target = Pressable(name);
+			if (target == null)
 			{
 				Engine.Log("nothing to tap: " + name);
 				return false;
@@ -76,8 +92,8 @@ namespace ReKillers.Host
 		// Presses the named button as UICamera would, then drags a finger from the bottom of the screen to the ground point X,Z and lets go.
 		public static void Drag(string name, float x, float z)
 		{
-			GameObject target = GameObject.Find(name);
-			if (target == null || (target.collider != null && !target.collider.enabled))
+			GameObject target = Pressable(name);
+			if (target == null)
 			{
 				Engine.Log("nothing to press: " + name);
 				return;
@@ -116,6 +132,17 @@ namespace ReKillers.Host
 					Engine.Log("label " + label.name + ": " + label.text);
 				}
 			}
+		}
+
+		// Answers the last EtceteraAndroid alert with the button of that text, as EtceteraAndroidManager's event would.
+		public static void Alert(string button)
+		{
+			if (EtceteraAndroid.lastAlertButtons == null || !EtceteraAndroid.lastAlertButtons.Contains(button))
+			{
+				Engine.Log("no alert button: " + button);
+				return;
+			}
+			EtceteraAndroidManager.alertButtonClicked(button);
 		}
 
 		public static void Prefs()

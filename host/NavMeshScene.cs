@@ -18,6 +18,7 @@ namespace ReKillers.Host
 			MinimapZone minimap = House();
 			GameManager gm = Add<GameManager>("GameManager");
 			gm.minimapZones = new[] { minimap };
+			gm.entrances = GameObject.Find("Nav_Entrances").GetComponentsInChildren<EntranceInfo>(true);
 			Transform root = gm.transform;
 			Cameras(gm);
 			Panels(gm, root);
@@ -51,6 +52,7 @@ namespace ReKillers.Host
 			Printer(gm.toastLabel, "toast");
 			Printer(gm.titleMessage.label, "title");
 			Defenders(gm, pool);
+			Traps.Build(gm, pool);
 			Zombie(GameDefs.ZombieType.MaleGeneric, gm, pool);
 			Zombie(GameDefs.ZombieType.FemaleGeneric, gm, pool);
 			gm.moneyLabel.text = gm.scoreLabel.text = "0";
@@ -90,9 +92,13 @@ namespace ReKillers.Host
 				Blank("Spawner_" + name, spawners).transform.position = new Vector3(0f, 0f, -30f);
 			}
 			Transform entrances = Blank("Nav_Entrances").transform;
-			foreach (string name in new[] { "Entry1", "SouthBedroom1" })
+			// Entry1 is open from the start; each later night opens one more entrance at its first wave (SouthBedroom1 at night 2).
+			for (int night = 1; night <= GameDefs.zoneDefs.Length; night++)
 			{
+				string name = night == 1 ? "Entry1" : night == 2 ? "SouthBedroom1" : "Night" + night;
 				EntranceInfo entrance = Add<EntranceInfo>("Entrance_" + name, entrances);
+				entrance.openAtZone = night == 1 ? 0 : night;
+				entrance.openAtWave = 1;
 				entrance.transform.position = new Vector3(0f, 0f, -10f);
 				entrance.minimapZone = minimap;
 				entrance.interior = Blank("interior", entrance.transform);
@@ -164,15 +170,7 @@ namespace ReKillers.Host
 			gm.scoreTablePanel = Add<UIPanel>("scoreTablePanel", root, false);
 			Fill(gm.scoreTablePanel.gameObject.AddComponent<ScoreTablePanel>());
 			Buttons(gm.scoreTablePanel, Command.CloseScoreTable);
-			gm.NGUI_AwardPanel = Add<UIPanel>("NGUI_AwardPanel", root, false);
-			gm.NGUI_AwardPanel.gameObject.AddComponent<UIAnchor>();
-			Buttons(gm.NGUI_AwardPanel, Command.NextAwardScreen);
-			gm.NGUI_ZoneCompletePanel = Add<UIPanel>("NGUI_ZoneCompletePanel", root, false);
-			Fill(gm.NGUI_ZoneCompletePanel.gameObject.AddComponent<ZoneWonPanel>());
-			gm.NGUI_GemBonusPanel = Add<UIPanel>("NGUI_GemBonusPanel", root, false);
-			Fill(gm.NGUI_GemBonusPanel.gameObject.AddComponent<GemBonusPanel>());
-			gm.NGUI_ZoneLostPanel = Add<UIPanel>("NGUI_ZoneLostPanel", root, false);
-			Fill(gm.NGUI_ZoneLostPanel.gameObject.AddComponent<ZoneLostPanel>());
+			EndOfNightPanels(gm, root);
 			UpgradePanel(gm, root);
 			foreach (string name in new[] { "NGUI_ZoneContinuePanel", "NGUI_WaveSaverPanel", "signPanel" })
 			{
@@ -182,12 +180,11 @@ namespace ReKillers.Host
 			gm.nightTitlePanel.mainPanel = Add<UIPanel>("mainPanel", gm.nightTitlePanel.transform);
 			gm.nightTitlePanel.nightLabel = Add<UILabel>("nightLabel", gm.nightTitlePanel.mainPanel.transform);
 			Fill(gm.nightTitlePanel);
-			gm.gameWonPanel = Add<GameWonPanel>("gameWonPanel", root, false);
-			Fill(gm.gameWonPanel);
 			gm.flashSprite = Add<UISprite>("flashSprite", root, false);
 		}
 
-		// The HUD: its panels with their grids, the call wave, pause and speed buttons, and the ReKiller, trap and power buttons.
+		// The HUD: its panels with their grids, the call wave, pause and speed buttons, and the ReKiller, trap and power buttons
+		// (each with its cooldown's ChargeIcon over it).
 		static void Hud(GameManager gm, Transform root)
 		{
 			foreach (string name in new[] { "defPanel", "shieldPanel", "trapPanel", "trapLabelPanel", "trapChargePanel", "powerPanel",
@@ -211,8 +208,8 @@ namespace ReKillers.Host
 			{
 				gm.trapButtons[i] = Button<PlaceableButton>("Trap" + (i + 1), gm.trapPanel.transform);
 				gm.powerButtons[i] = Button<PlaceableButton>("Power" + (i + 1), gm.powerPanel.transform);
-				gm.trapChargeButtons[i] = Charge("TrapCharge" + (i + 1), gm.trapChargePanel.transform);
-				gm.powerChargeButtons[i] = Charge("PowerCharge" + (i + 1), gm.powerChargePanel.transform);
+				gm.trapChargeButtons[i] = Charge("TrapCharge" + (i + 1), gm.trapButtons[i].transform);
+				gm.powerChargeButtons[i] = Charge("PowerCharge" + (i + 1), gm.powerButtons[i].transform);
 				gm.trapLabels[i] = Add<UILabel>("TrapCount" + (i + 1), gm.trapLabelPanel.transform);
 				gm.powerLabels[i] = Add<UILabel>("PowerCount" + (i + 1), gm.powerLabelPanel.transform);
 			}
@@ -248,6 +245,7 @@ namespace ReKillers.Host
 			{
 				var l = new SimpleDefender.DefenderLevel();
 				l.levelName = "Level " + (level + 1);
+				l.achKillID = name.Substring("Defender_".Length);
 				l.damageAmount = damage * (level + 1);
 				l.damageInterval = interval;
 				l.damageRange = range + level;
@@ -295,6 +293,65 @@ namespace ReKillers.Host
 			level.agentSpeed = 2f;
 			zombie.levels = new[] { level };
 			pool.Add(go.transform);
+		}
+
+		// The end of a night: its summary, the gem bonus, the award screens, the night lost and the game won.
+		static void EndOfNightPanels(GameManager gm, Transform root)
+		{
+			Transform awardCamera = gm.NGUI_AwardMenuCamera.transform;
+			gm.NGUI_ZoneCompletePanel = Add<UIPanel>("NGUI_ZoneCompletePanel", awardCamera, false);
+			ZoneWonPanel zoneWon = gm.NGUI_ZoneCompletePanel.gameObject.AddComponent<ZoneWonPanel>();
+			zoneWon.continueButton = CommandButton(Command.EnterGemBonusScreen, zoneWon.transform);
+			Fill(zoneWon);
+
+			gm.NGUI_GemBonusPanel = Add<UIPanel>("NGUI_GemBonusPanel", awardCamera, false);
+			GemBonusPanel gemBonus = gm.NGUI_GemBonusPanel.gameObject.AddComponent<GemBonusPanel>();
+			gemBonus.continueButton = CommandButton(Command.EnterAwardScreen, gemBonus.transform);
+			gemBonus.replayButton = CommandButton(Command.RestartReplay, gemBonus.transform);
+			// One row a step of the bonus table (GemBonusPanel's eight coin values).
+			gemBonus.coinLabels = new UILabel[8];
+			gemBonus.gemLabels = new UILabel[8];
+			gemBonus.coinSprites = new UISprite[8];
+			gemBonus.gemSprites = new UISprite[8];
+			for (int i = 0; i < 8; i++)
+			{
+				gemBonus.coinLabels[i] = Add<UILabel>("coinLabel" + i, gemBonus.transform);
+				gemBonus.gemLabels[i] = Add<UILabel>("gemLabel" + i, gemBonus.transform);
+				gemBonus.coinSprites[i] = Add<UISprite>("coinSprite" + i, gemBonus.transform);
+				gemBonus.gemSprites[i] = Add<UISprite>("gemSprite" + i, gemBonus.transform);
+			}
+			Fill(gemBonus);
+
+			gm.NGUI_AwardPanel = Add<UIPanel>("NGUI_AwardPanel", awardCamera, false);
+			gm.NGUI_AwardPanel.gameObject.AddComponent<UIAnchor>();
+			Transform award = gm.NGUI_AwardPanel.transform;
+			CommandButton(Command.NextAwardScreen, award);
+			gm.unlockContainer = Blank("unlockContainer", award);
+			gm.unlockContainer2 = Blank("unlockContainer2", award);
+			foreach (string name in new[] { "awardTitleLabel", "awardDescLabel", "awardPrice", "awardStats" })
+			{
+				typeof(GameManager).GetField(name).SetValue(gm, Add<UILabel>(name, gm.unlockContainer.transform));
+			}
+			foreach (string name in new[] { "awardTitleLabel2", "awardDescLabel2" })
+			{
+				typeof(GameManager).GetField(name).SetValue(gm, Add<UILabel>(name, gm.unlockContainer2.transform));
+			}
+			gm.awardSprite = Add<UISprite>("awardSprite", gm.unlockContainer.transform);
+			gm.awardSprite2 = Add<UISprite>("awardSprite2", gm.unlockContainer2.transform);
+			gm.awardSprite3 = Add<UISprite>("awardSprite3", gm.unlockContainer2.transform);
+
+			gm.NGUI_ZoneLostPanel = Add<UIPanel>("NGUI_ZoneLostPanel", root, false);
+			ZoneLostPanel zoneLost = gm.NGUI_ZoneLostPanel.gameObject.AddComponent<ZoneLostPanel>();
+			zoneLost.moreButton = CommandButton(Command.OpenStoreFromTip, zoneLost.transform);
+			zoneLost.background = Add<UISprite>("background", zoneLost.transform);
+			zoneLost.background.gameObject.AddComponent<UIAnchor>();
+			Fill(zoneLost);
+			CommandButton(Command.RestartGameNoConfirm, zoneLost.transform);
+			CommandButton(Command.ExitGameNoConfirm, zoneLost.transform);
+
+			gm.gameWonPanel = Add<GameWonPanel>("gameWonPanel", root, false);
+			gm.gameWonPanel.finishButton = CommandButton(Command.ExitGameNoConfirm, gm.gameWonPanel.transform);
+			Fill(gm.gameWonPanel);
 		}
 
 		// The panel over a selected ReKiller: upgrade, sell, help and the booster ring, with their labels.

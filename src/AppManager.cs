@@ -29,6 +29,8 @@ public class AppManager : MonoBehaviour
 	public string pendingItemRewardID;
 	public int pendingItemRewardCount;
 	public bool isIAPVulnerable;
+	private string alertPositiveButton;
+	private System.Action alertPositiveAction;
 
 	public static AppManager instance {
 		get {
@@ -56,9 +58,54 @@ public class AppManager : MonoBehaviour
 		}
 	}
 
+	// False when the balance is too low; otherwise the gems are taken and saved.
+	public bool spendGems(int amount)
+	{
+		if (gemBalance < amount)
+		{
+			return false;
+		}
+		int newBalance = gemBalance - amount;
+		PlayerPrefsX.SetInt(GameDefs.DATA_GemBalance, newBalance);
+		PlayerPrefsX.Save();
+		if (onGemTransaction != null)
+		{
+			onGemTransaction(-amount, newBalance);
+		}
+		return true;
+	}
+
+	// A native alert; onPositive runs when EtceteraAndroidManager reports its positive button.
+	public void alertBoxNative(string title, string message, string positiveButton, string negativeButton, System.Action onPositive)
+	{
+		alertPositiveButton = positiveButton;
+		alertPositiveAction = onPositive;
+		EtceteraAndroid.showAlert(title, message, positiveButton, negativeButton);
+	}
+
+	private void alertButtonClickedEvent(string clickedButton)
+	{
+		System.Action action = alertPositiveAction;
+		alertPositiveAction = null;
+		if (clickedButton == alertPositiveButton && action != null)
+		{
+			action();
+		}
+	}
+
 	private void Awake()
 	{
 		DontDestroyOnLoad(gameObject);
+	}
+
+	private void OnEnable()
+	{
+		EtceteraAndroidManager.alertButtonClickedEvent += alertButtonClickedEvent;
+	}
+
+	private void OnDisable()
+	{
+		EtceteraAndroidManager.alertButtonClickedEvent -= alertButtonClickedEvent;
 	}
 
 	// Asks Google Play for the store's products: the lower-cased IAP_* ids of GameDefs.

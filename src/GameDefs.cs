@@ -276,7 +276,7 @@ public partial class GameDefs : MonoBehaviour {
 		})
 	};
 	
-	public static int TIP_START_INDEX = 100;
+	public static int TIP_START_INDEX = 10;
 	// This is the order of tips appearing in GameEnd. The indexes must match the index
 	// of associated message. Descr1 and Descr2 are the tip descriptions, thumb is the mini icon.
 	public static readonly TipDef[] tipDefs = new TipDef[] {

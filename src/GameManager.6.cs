@@ -95,7 +95,7 @@ public partial class GameManager : MonoBehaviour
 		}
 
 		lockInput = false;
-		if(zoneNum >= GameDefs.zones.Length){
+		if(zoneNum >= GameDefs.zoneAwards.Length){
 
 			pickupUnusedTraps();
 			state = State.GameWon;

@@ -88,6 +88,16 @@ namespace ReKillers.Tests
 		}
 
 		[Fact]
+		public void TrainingStepsSavedForAReKillerRaiseItsDamageAndArmourInTheNight()
+		{
+			PlayerPrefsX.SetInt(GameDefs.DAMAGE_TRAIN + "Batter", 2);
+			PlayerPrefsX.SetInt(GameDefs.ARMOR_TRAIN + "Batter", 3);
+			StartNight(money: 300);
+			Run("drag Batter 1 -3", "wait 1", "touch 1 -3", "wait 1");
+			Assert.Equal(new[] { "1s", "27.5", "3", "30.000002%" }, Label("statsValueLabel").Split('\n'));
+		}
+
+		[Fact]
 		public void AnUnownedBoosterIsRefusedAndAnOwnedOneMovesToTheChosenReKiller()
 		{
 			StartNight(money: 500);

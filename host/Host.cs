@@ -6,7 +6,8 @@ using UnityEngine;
 
 namespace ReKillers.Host
 {
-	// Plays Unity's part: creates AppManager's object once, registers the scene builders, loads mainScene, and follows a script.
+	// Plays Unity's part: creates AppManager's object once, with the billing listener beside it, registers the scene builders, loads
+	// mainScene, and follows a script.
 	public static class Host
 	{
 		public static void Boot()
@@ -16,6 +17,7 @@ namespace ReKillers.Host
 			Engine.RegisterScene("trainingScene", TrainingScene.Build);
 			var app = new GameObject("AppManager");
 			app.AddComponent<AppManager>();
+			app.AddComponent<GoogleIABEventListener>();
 			Engine.LoadScene("mainScene");
 		}
 

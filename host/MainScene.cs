@@ -45,6 +45,7 @@ namespace ReKillers.Host
 			menu.storePanelElites = Add<UIPanel>("storePanelElites", menu.StorePanel.transform, false);
 			menu.storePanelBoosters = Add<UIPanel>("storePanelBoosters", menu.StorePanel.transform, false);
 			menu.storePanelItems = Add<UIPanel>("storePanelItems", menu.StorePanel.transform, false);
+			StoreItems(menu.storePanelGems, menu.storePanelElites, menu.storePanelBoosters, menu.storePanelItems);
 			menu.subNightSelectPanel = Add<UIPanel>("subNightSelectPanel", menu.NightSelectPanel.transform, false);
 			menu.subNightSelectPanel.gameObject.AddComponent<NightSelectCenter>();
 			for (int night = 0; night < 11; night++)

@@ -167,6 +167,7 @@ namespace ReKillers.Host
 			gm.storePanelElites = Add<UIPanel>("storePanelElites", gm.NGUI_StorePanel.transform, false);
 			gm.storePanelBoosters = Add<UIPanel>("storePanelBoosters", gm.NGUI_StorePanel.transform, false);
 			gm.storePanelItems = Add<UIPanel>("storePanelItems", gm.NGUI_StorePanel.transform, false);
+			StoreItems(gm.storePanelGems, gm.storePanelElites, gm.storePanelBoosters, gm.storePanelItems);
 			gm.scoreTablePanel = Add<UIPanel>("scoreTablePanel", root, false);
 			Fill(gm.scoreTablePanel.gameObject.AddComponent<ScoreTablePanel>());
 			Buttons(gm.scoreTablePanel, Command.CloseScoreTable);
@@ -224,7 +225,9 @@ namespace ReKillers.Host
 		static void Defenders(GameManager gm, SpawnPool pool)
 		{
 			SimpleDefender batter = Defender("Defender_Batter", 100, 75, 25f, 1f, 3f, gm, pool);
+			batter.eliteID = GameDefs.DATA_OwnsEliteMelee;
 			SimpleDefender handgun = Defender("Defender_Handgun", 150, 100, 10f, 0.5f, 6f, gm, pool);
+			handgun.eliteID = GameDefs.DATA_OwnsEliteHandgun;
 			gm.defButtons = new PlaceableButton[] { DefenderButton("Batter", batter, gm), DefenderButton("Handgun", handgun, gm) };
 			gm.defShieldSprites = new UISprite[] { Add<UISprite>("BatterShield", gm.shieldPanel.transform), Add<UISprite>("HandgunShield", gm.shieldPanel.transform) };
 		}

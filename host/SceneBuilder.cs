@@ -89,6 +89,17 @@ namespace ReKillers.Host
 			built.Clear();
 		}
 
+		// The store's items: a PurchaseButton for each product id of GameDefs (IAP_*), named after it, on its tab's panel.
+		public static void StoreItems(UIPanel gems, UIPanel elites, UIPanel boosters, UIPanel items)
+		{
+			foreach (FieldInfo field in typeof(GameDefs).GetFields().Where(f => f.IsLiteral && f.FieldType == typeof(string) && f.Name.StartsWith("IAP_")))
+			{
+				string id = (string)field.GetValue(null);
+				UIPanel tab = id.Contains("GemPack") ? gems : id.Contains("Elite") ? elites : id.Contains("Booster") ? boosters : items;
+				Button<PurchaseButton>(id, tab.transform).productId = id.ToLower();
+			}
+		}
+
 		// A tappable button: a collider (NGUI's hit area), a UIButton and the given command component.
 		public static T Button<T>(string name, Transform parent) where T : Component
 		{

@@ -1,6 +1,7 @@
 using UnityEngine;
 
-// What the player has achieved: the medal thresholds of each night, and the counts of what was done, kept in the prefs.
+// What the player has achieved: the medal thresholds of each night, and the counts of what was done, kept in the prefs. The first
+// of each thing unlocks the Play Games achievement of its name; kills and night scores go to the leaderboards (GameDefs' LB_*).
 public class Achievements
 {
 	public class ScoreDef
@@ -42,6 +43,10 @@ public class Achievements
 	{
 		PlayerPrefsX.SetInt(countPrefix + name, getCount(name) + 1);
 		PlayerPrefsX.Save();
+		if (getCount(name) == 1)
+		{
+			PlayGameServices.unlockAchievement(countPrefix + name);
+		}
 	}
 
 	public void reset()
@@ -53,10 +58,26 @@ public class Achievements
 		PlayerPrefsX.Save();
 	}
 
-	public void reportKill(int scoreThisZone, int currentMoney, SimpleDefender defender) { count("Kills"); }
+	public void reportKill(int scoreThisZone, int currentMoney, SimpleDefender defender)
+	{
+		count("Kills");
+		PlayGameServices.submitScore(GameDefs.LB_TotalZombies, getCount("Kills"));
+	}
+
 	public void reportPefectBonusWave() { count("PerfectBonusWaves"); }
 	public void reportWaveWon(int waveNum) { count("WavesWon"); }
-	public void reportZoneWon(int zoneNum) { count("ZonesWon"); }
+	public void reportZoneWon(int zoneNum)
+	{
+		count("ZonesWon");
+		int allNights = 0;
+		for (int i = 0; i < GameDefs.LB_NIGHT.Length; i++)
+		{
+			allNights += PlayerPrefsX.GetInt("NightHighScore" + i);
+		}
+		PlayGameServices.submitScore(GameDefs.LB_NIGHT[zoneNum], PlayerPrefsX.GetInt("NightHighScore" + zoneNum));
+		PlayGameServices.submitScore(GameDefs.LB_AllNights, allNights);
+	}
+
 	public void reportRageUse() { count("RageUses"); }
 	public void reportCoinBoosterUse() { count("CoinBoosterUses"); }
 	public void reportPointsBoosterUse() { count("PointsBoosterUses"); }

@@ -24,7 +24,9 @@ public class AppManager : MonoBehaviour
 	public bool showGemStore;
 	public List<GoogleSkuInfo> googleSkus;
 	public Achievements achievements = new Achievements();
+	// Set on the first start of a new day; the game awards it in the next night. The game's own amount is lost: a plain 5 gems.
 	public int dailyGemBonus;
+	private const int DAILY_GEM_BONUS = 5;
 	// An item reward from a reward service; none gives one here.
 	public string pendingItemRewardID;
 	public int pendingItemRewardCount;
@@ -101,6 +103,18 @@ public class AppManager : MonoBehaviour
 	private void OnEnable()
 	{
 		EtceteraAndroidManager.alertButtonClickedEvent += alertButtonClickedEvent;
+	}
+
+	private void Start()
+	{
+		int today = (System.DateTime.Today - new System.DateTime(2000, 1, 1)).Days;
+		if (PlayerPrefsX.HasKey("LastPlayDay") && PlayerPrefsX.GetInt("LastPlayDay") < today)
+		{
+			dailyGemBonus = DAILY_GEM_BONUS;
+		}
+		PlayerPrefsX.SetInt("LastPlayDay", today);
+		PlayerPrefsX.Save();
+		queryGoogleSkus();
 	}
 
 	private void OnDisable()

@@ -76,6 +76,7 @@ namespace UnityEngine
 				return;
 			}
 			Log("Loaded scene " + name);
+			int kept = objects.Count;
 			loading = true;
 			try
 			{
@@ -85,7 +86,7 @@ namespace UnityEngine
 			{
 				loading = false;
 			}
-			foreach (GameObject go in objects.Where(o => o.transform.parent == null).ToArray())
+			foreach (GameObject go in objects.Skip(kept).Where(o => o.transform.parent == null).ToArray())
 			{
 				if (go.activeInHierarchy)
 				{

@@ -104,6 +104,9 @@ namespace ReKillers.Tests
 		public void StoreWithoutSkusAsksForThemAndSaysItCannotConnect()
 		{
 			StartAtMainMenu();
+			// As when Google Play could not be reached at start.
+			AppManager.instance.googleSkus = null;
+			log.Clear();
 			Run("tap Store", "wait 1");
 			Assert.Contains(log, l => l.Contains("queryInventory"));
 			Assert.True(Active("okPanel"));
@@ -117,7 +120,6 @@ namespace ReKillers.Tests
 		public void StoreTabsSwitchAndBackReturnsToNightSelectForTheGemStore()
 		{
 			StartAtMainMenu();
-			AppManager.instance.googleSkus = new System.Collections.Generic.List<GoogleSkuInfo>();
 			Run("tap Store", "wait 1", "tap SwitchToElitesPanel", "wait 1");
 			Assert.True(Active("storePanelElites"));
 			Assert.False(Active("storePanelGems"));

@@ -119,6 +119,7 @@ namespace ReKillers.Tests
 		public void TheStoreOpensFromPauseAndFromATipOnItsTab()
 		{
 			StartNight();
+			AppManager.instance.googleSkus = null;
 			Run("tap EnterPauseMenu", "wait 1", "tap Store", "wait 1");
 			Assert.True(Active("NGUI_StorePanel"));
 			Assert.False(Active("NGUI_PausePanel"));

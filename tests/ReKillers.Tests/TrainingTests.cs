@@ -73,7 +73,6 @@ namespace ReKillers.Tests
 			Assert.Equal("trainingScene", Application.loadedLevelName);
 			Assert.Equal(5, AppManager.instance.gemBalance);
 
-			AppManager.instance.googleSkus = new System.Collections.Generic.List<GoogleSkuInfo>();
 			Run("tap trainDamage", "alert Get More Gems", "wait 2");
 			Assert.Equal("mainScene", Application.loadedLevelName);
 			Assert.True(Active("StorePanel"));

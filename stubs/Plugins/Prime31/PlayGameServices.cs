@@ -26,6 +26,16 @@ public static class PlayGameServices
 		Debug.Log("PlayGameServices.showLeaderboards: not signed in, nothing shown");
 	}
 
+	public static void unlockAchievement(string achievementId)
+	{
+		Debug.Log("PlayGameServices.unlockAchievement: " + achievementId + " (not signed in, not sent)");
+	}
+
+	public static void submitScore(string leaderboardId, long score)
+	{
+		Debug.Log("PlayGameServices.submitScore: " + leaderboardId + " " + score + " (not signed in, not sent)");
+	}
+
 	public static void showAchievements()
 	{
 		Debug.Log("PlayGameServices.showAchievements: not signed in, nothing shown");

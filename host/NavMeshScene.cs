@@ -23,16 +23,7 @@ namespace ReKillers.Host
 			Cameras(gm);
 			Panels(gm, root);
 			Hud(gm, root);
-			gm.tutorial = Add<Tutorial>("Tutorial", root, false);
-			gm.tutorial.instructionsBackground = Add<UISprite>("instructionsBackground", root, false);
-			gm.tutorial.instructionsBackground.gameObject.AddComponent<UIAnchor>();
-			gm.tutorial.instructions = Add<UILabel>("instructions", root, false);
-			gm.tutorial.arrow = Add<UISprite>("arrow", root, false);
-			gm.tutorial.arrow.gameObject.AddComponent<UIAnchor>();
-			gm.tutorial.arrow.gameObject.AddComponent<SwayForever>();
-			Fill(gm.tutorial);
-			gm.tutorial.tutorialSteps = gm.tutorial.gameObject.AddComponent<TutorialSteps>();
-			gm.tutorial.pauseTrigger = gm.tutorial.gameObject.AddComponent<WavePauser>();
+			TutorialObjects(gm, root);
 			gm.titleMessage = Add<iTweenTitle>("titleMessage", root);
 			Fill(gm.titleMessage);
 			gm.zoneOcclusions = new GameManager.OcclusionList[GameDefs.zones.Length];
@@ -48,7 +39,17 @@ namespace ReKillers.Host
 			gm.rangeMesh.AddComponent<MeshFilter>();
 			gm.rangeMesh.AddComponent<MeshRenderer>().sharedMaterial = new Material();
 			Add<HealthBarManager>("HealthBarManager");
+			gm.skipCinemaButton = CommandButton(Command.SkipCinema, root);
+			gm.skipCinemaButton.gameObject.SetActive(false);
+			// Off but for the cinema, which blocks the front door with it (SimpleSeeker.SearchingForEntranceState).
+			gm.frontDoorBlocker = Blank("frontDoorBlocker", root, false);
+			// The intro mine, off until the cinema shows it, in front of the front door.
+			gm.introMine = Blank("introMine", root, false);
+			gm.introMine.transform.position = new Vector3(0f, 0f, -12f);
 			Fill(gm);
+			// Fill gives the selection a blank too; it is the night's state, empty at the start.
+			UnityEngine.Object.Destroy(gm.selectedPlaceable.gameObject);
+			gm.selectedPlaceable = null;
 			Printer(gm.toastLabel, "toast");
 			Printer(gm.titleMessage.label, "title");
 			Defenders(gm, pool);
@@ -92,12 +93,13 @@ namespace ReKillers.Host
 				Blank("Spawner_" + name, spawners).transform.position = new Vector3(0f, 0f, -30f);
 			}
 			Transform entrances = Blank("Nav_Entrances").transform;
-			// Entry1 is open from the start; each later night opens one more entrance at its first wave (SouthBedroom1 at night 2).
+			// Each night opens one entrance at its first wave: Entry1, the front door the intro cinema breaks, at night 1,
+			// SouthBedroom1 at night 2, and so on.
 			for (int night = 1; night <= GameDefs.zoneDefs.Length; night++)
 			{
 				string name = night == 1 ? "Entry1" : night == 2 ? "SouthBedroom1" : "Night" + night;
 				EntranceInfo entrance = Add<EntranceInfo>("Entrance_" + name, entrances);
-				entrance.openAtZone = night == 1 ? 0 : night;
+				entrance.openAtZone = night;
 				entrance.openAtWave = 1;
 				entrance.transform.position = new Vector3(0f, 0f, -10f);
 				entrance.minimapZone = minimap;
@@ -107,11 +109,17 @@ namespace ReKillers.Host
 				entrance.stairTargets[0].transform.position = new Vector3(0f, 0f, 2f);
 				Fill(entrance);
 			}
+			// The cinema's shots around the house and the views over it, at plain points (the scene's own are lost).
 			Transform cinematics = Blank("Nav_Cinematics").transform;
-			foreach (string name in new[] { "BonusWave", "Stairs", "Tutorial", "Zombies1", "CIN_SecurityCam", "Cin_IntroFrontDoor",
-				"Cin_BilliardWindow", "Cin_LoungeWindow", "Cin_DiningWindow", "Cin_Bedroom", "Cin_FrontPatio", "Cin_Garage" })
+			Blank("BonusWave", cinematics);
+			foreach ((string name, Vector3 at) in new[] { ("Cin_IntroFrontDoor", new Vector3(0f, 2f, -16f)),
+				("Cin_BilliardWindow", new Vector3(-8f, 2f, -12f)), ("Cin_LoungeWindow", new Vector3(8f, 2f, -12f)),
+				("Cin_DiningWindow", new Vector3(-12f, 2f, 0f)), ("Cin_Bedroom", new Vector3(12f, 2f, 0f)),
+				("Cin_FrontPatio", new Vector3(0f, 2f, -20f)), ("Cin_Garage", new Vector3(-16f, 2f, -8f)),
+				("Zombies1", new Vector3(0f, 2f, -28f)), ("CIN_SecurityCam", new Vector3(0f, 8f, -12f)),
+				("Stairs", new Vector3(0f, 14f, 2f)), ("Tutorial", new Vector3(0f, 20f, -4f)) })
 			{
-				Blank(name, cinematics);
+				Blank(name, cinematics).transform.position = at;
 			}
 			Blank("ClosetTarget").transform.position = new Vector3(0f, 0f, 8f);
 			GameObject ground = Blank("GroundPlane");
@@ -122,6 +130,60 @@ namespace ReKillers.Host
 			floor.transform.position = new Vector3(0f, -0.5f, 0f);
 			floor.AddComponent<BoxCollider>().size = new Vector3(20f, 0.1f, 20f);
 			return minimap;
+		}
+
+		// The tutorial: its instructions and arrow, its skip button, the floor points where it asks for the first ReKiller, the
+		// second and the third, the trigger on the tutorial wave's way from Spawner_Tutorial to the front door, and one step for
+		// each name Tutorial.syncStep asks for. The steps' texts and layout are scene data, lost: these texts are plain ones.
+		static void TutorialObjects(GameManager gm, Transform root)
+		{
+			Tutorial tutorial = gm.tutorial = Add<Tutorial>("Tutorial", root, false);
+			tutorial.instructionsBackground = Add<UISprite>("instructionsBackground", root, false);
+			tutorial.instructionsBackground.gameObject.AddComponent<UIAnchor>();
+			tutorial.instructions = Add<UILabel>("instructions", root, false);
+			tutorial.arrow = Add<UISprite>("arrow", root, false);
+			tutorial.arrow.gameObject.AddComponent<UIAnchor>();
+			tutorial.arrow.gameObject.AddComponent<SwayForever>();
+			tutorial.skipButton = CommandButton(Command.SkipTutorial, root);
+			tutorial.skipButton.gameObject.SetActive(false);
+			tutorial.placementObject = Blank("placementObject", root, false);
+			tutorial.placementObject.transform.position = new Vector3(1f, 0f, -5f);
+			tutorial.placementObject2 = Blank("placementObject2", root, false);
+			tutorial.placementObject2.transform.position = new Vector3(-2f, 0f, -4f);
+			tutorial.placementObject3 = Blank("placementObject3", root, false);
+			tutorial.placementObject3.transform.position = new Vector3(1f, 0f, -1f);
+			tutorial.pauseTrigger = Add<WavePauser>("pauseTrigger", tutorial.transform);
+			tutorial.pauseTrigger.transform.position = new Vector3(0f, 0f, -20f);
+			BoxCollider trigger = tutorial.pauseTrigger.gameObject.AddComponent<BoxCollider>();
+			trigger.isTrigger = true;
+			trigger.size = new Vector3(10f, 2f, 1f);
+			tutorial.tutorialSteps = tutorial.gameObject.AddComponent<TutorialSteps>();
+			var texts = new[] {
+				("Place First Defender", "Drag a Batter to the marked spot."),
+				("Zombie Coins", "Killing zombies earns coins. Tap to go on."),
+				("Defender Limit", "Only so many ReKillers fit in the house. Tap to go on."),
+				("Score", "Kills and coins make your score. Tap to go on."),
+				("Wave Label", "This is the wave you are on. Tap to go on."),
+				("Zombie Gems", "Zombie Gems buy training and items. Tap to go on."),
+				("Map", "The map shows where zombies come in. Tap to go on."),
+				("Breach Label", "This many breaches lose the night. Tap to go on."),
+				("First Wave", "Here comes a zombie!"),
+				("Select Batter", "Tap your Batter."),
+				("Upgrade Batter", "Tap Upgrade."),
+				("Second Wave", "More zombies!"),
+				("Place Second Defender", "Drag a Handgun to the marked spot."),
+				("Third Wave", "Hold them off!"),
+				("Reveal Entrance", "Zombies have found another way in."),
+				("Batter Selection 2", "Tap your Batter."),
+				("Batter Sell", "Tap Sell."),
+				("Batter 2 Drop", "Drag a Batter to the marked spot."),
+				("Fourth Wave", "Hold them off!") };
+			tutorial.tutorialSteps.steps = new TutorialSteps.TutorialStepInfo[texts.Length];
+			for (int i = 0; i < texts.Length; i++)
+			{
+				tutorial.tutorialSteps.steps[i] = new TutorialSteps.TutorialStepInfo { stepName = texts[i].Item1, stepText = texts[i].Item2, indicatorOn = true };
+			}
+			Fill(tutorial);
 		}
 
 		static void Cameras(GameManager gm)
@@ -137,7 +199,9 @@ namespace ReKillers.Host
 			main.AddComponent<Fisheye>();
 			main.AddComponent<AudioListener>();
 			Fill(main.GetComponent<GameCamera>());
+			// The cinema's camera stands in for the main one while the main one is off, so it is Camera.main too.
 			gm.cinemaCam = Add<Camera>("cinemaCam", null, false);
+			gm.cinemaCam.gameObject.tag = "MainCamera";
 			gm.cinemaCam.gameObject.AddComponent<AudioListener>();
 			foreach (string name in new[] { "NGUI_AwardMenuCamera", "NGUI_BonusWaveCamera", "NGUI_PauseMenuCamera" })
 			{
@@ -229,6 +293,11 @@ namespace ReKillers.Host
 			SimpleDefender handgun = Defender("Defender_Handgun", 150, 100, 10f, 0.5f, 6f, gm, pool);
 			handgun.eliteID = GameDefs.DATA_OwnsEliteHandgun;
 			gm.defButtons = new PlaceableButton[] { DefenderButton("Batter", batter, gm), DefenderButton("Handgun", handgun, gm) };
+			// In the tutorial a button is pressable only at the steps that ask for its ReKiller.
+			gm.defButtons[0].GetComponent<ZoneWaveUnlock>().tutorialStates = new[] { Tutorial.State.WaitingForIconTouch,
+				Tutorial.State.WaitingForDefenderDrop, Tutorial.State.WaitingForDefenderDropBatter2 };
+			gm.defButtons[1].GetComponent<ZoneWaveUnlock>().tutorialStates = new[] { Tutorial.State.WaitingForIconTouchHandGun,
+				Tutorial.State.WaitingForDefenderDropHandGun };
 			gm.defShieldSprites = new UISprite[] { Add<UISprite>("BatterShield", gm.shieldPanel.transform), Add<UISprite>("HandgunShield", gm.shieldPanel.transform) };
 		}
 
@@ -364,6 +433,9 @@ namespace ReKillers.Host
 			Transform panel = gm.NGUI_UpgradePanel.transform;
 			gm.upgradeButton = CommandButton(Command.UpgradeDefender, panel);
 			gm.sellButton = CommandButton(Command.RelieveDefender, panel);
+			// In the tutorial upgrading and selling are pressable only at the steps that ask for them.
+			gm.upgradeButton.gameObject.AddComponent<ZoneWaveUnlock>().tutorialStates = new[] { Tutorial.State.WaitingForBatterUpgrade };
+			gm.sellButton.gameObject.AddComponent<ZoneWaveUnlock>().tutorialStates = new[] { Tutorial.State.WaitingForBatterSell };
 			gm.boosterButton = CommandButton(Command.ToggleBoosterRing, panel);
 			CommandButton(Command.DefenderHelp, panel);
 			foreach (string name in new[] { "costToUpgradeLabel", "costToSellLabel", "statsLabel", "statsValueLabel", "boosterLabel",

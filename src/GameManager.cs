@@ -792,8 +792,7 @@ private void FingerGestures_OnFingerTap(int fingerIndex, Vector2 fingerPos) {
 
 }
 
-	private void OnEnable()
-	{
+	private void OnEnable() {
 		FingerGestures.OnFingerDown += FingerGestures_OnFingerDown;
 		FingerGestures.OnFingerUp += FingerGestures_OnFingerUp;
 		FingerGestures.OnFingerLongPress += FingerGestures_OnFingerLongPress;
@@ -805,8 +804,7 @@ private void FingerGestures_OnFingerTap(int fingerIndex, Vector2 fingerPos) {
 		AppManager.instance.onGemTransaction += onGemTransaction;
 	}
 
-	private void OnDisable()
-	{
+	private void OnDisable() {
 		FingerGestures.OnFingerDown -= FingerGestures_OnFingerDown;
 		FingerGestures.OnFingerUp -= FingerGestures_OnFingerUp;
 		FingerGestures.OnFingerLongPress -= FingerGestures_OnFingerLongPress;
@@ -821,8 +819,7 @@ private void FingerGestures_OnFingerTap(int fingerIndex, Vector2 fingerPos) {
 	}
 
 	// Fast forward doubles the game's speed; updateButton shows it on the speed button, playSound clicks.
-	void changeSpeed(bool fast, bool updateButton, bool playSound = false)
-	{
+	void changeSpeed(bool fast, bool updateButton, bool playSound = false) {
 		Time.timeScale = fast ? 2f : 1f;
 		if (updateButton) {
 			UISprite sprite = speedButton.GetComponentInChildren<UISprite>();
@@ -835,8 +832,7 @@ private void FingerGestures_OnFingerTap(int fingerIndex, Vector2 fingerPos) {
 		}
 	}
 
-	public void DeselectCurrentSelection()
-	{
+	public void DeselectCurrentSelection() {
 		if (selectedPlaceable) {
 			selectedPlaceable.deselect();
 			prevSelectedPlaceable = selectedPlaceable;
@@ -853,69 +849,56 @@ private void FingerGestures_OnFingerTap(int fingerIndex, Vector2 fingerPos) {
 	}
 
 	// A full-screen flash of the colour at alpha a, fading out over time seconds.
-	public void doFlash(float r, float g, float b, float a, float time)
-	{
+	public void doFlash(float r, float g, float b, float a, float time) {
 		flashSprite.gameObject.SetActive(true);
 		flashSprite.color = new Color(r, g, b, a);
 		TweenAlpha.Begin(flashSprite.gameObject, time, 0f);
 	}
 
-	public void playGlobalBloodSplat(Vector3 pos)
-	{
+	public void playGlobalBloodSplat(Vector3 pos) {
 		PoolManager.Pools["Pool_Standard"].SpawnEffect(bloodSplatEffect, pos, Quaternion.identity, true);
 	}
 
-	private IEnumerator FadeOutConfirmPanel()
-	{
+	private IEnumerator FadeOutConfirmPanel() {
 		TweenAlpha.Begin(confirmPanel.gameObject, 0.3f, 0f);
 		yield return new WaitForSeconds(0.3f);
 		confirmPanel.gameObject.SetActive(false);
 	}
 
-	void saveStoreTabPosition()
-	{
-		if( NGUI_SubStorePanel == storePanelElites )
-		{
+	void saveStoreTabPosition() {
+		if( NGUI_SubStorePanel == storePanelElites ) {
 			lastElitesPanelX = NGUI_SubStorePanel.transform.localPosition.x;
 		}
-		if( NGUI_SubStorePanel == storePanelGems )
-		{
+		if( NGUI_SubStorePanel == storePanelGems ) {
 			lastGemsPanelX = NGUI_SubStorePanel.transform.localPosition.x;
 		}
-		if( NGUI_SubStorePanel == storePanelBoosters )
-		{
+		if( NGUI_SubStorePanel == storePanelBoosters ) {
 			lastBoostersPanelX = NGUI_SubStorePanel.transform.localPosition.x;
 		}
-		if( NGUI_SubStorePanel == storePanelItems )
-		{
+		if( NGUI_SubStorePanel == storePanelItems ) {
 			lastItemsPanelX = NGUI_SubStorePanel.transform.localPosition.x;
 		}
 	}
 
-	void storeTabSwitch()
-	{
+	void storeTabSwitch() {
 		storeTabBoosters.spriteName = "StoreIcon_Tab_Default";
 		storeTabGems.spriteName = "StoreIcon_Tab_Default";
 		storeTabElites.spriteName = "StoreIcon_Tab_Default";
 		storeTabItems.spriteName = "StoreIcon_Tab_Default";
 
-		if( NGUI_SubStorePanel == storePanelElites )
-		{
+		if( NGUI_SubStorePanel == storePanelElites ) {
 			storeTabElites.spriteName = "StoreIcon_Tab_Pushed";
 			SpringPanel.Begin( storePanelElites.gameObject, new Vector3( lastElitesPanelX, 349.54f, -60.59f ), 1000 );
 		}
-		if( NGUI_SubStorePanel == storePanelGems )
-		{
+		if( NGUI_SubStorePanel == storePanelGems ) {
 			storeTabGems.spriteName = "StoreIcon_Tab_Pushed";
 			SpringPanel.Begin( storePanelGems.gameObject, new Vector3( lastGemsPanelX, 349.54f, -60.59f ), 1000 );
 		}
-		if( NGUI_SubStorePanel == storePanelBoosters )
-		{
+		if( NGUI_SubStorePanel == storePanelBoosters ) {
 			storeTabBoosters.spriteName = "StoreIcon_Tab_Pushed";
 			SpringPanel.Begin( storePanelBoosters.gameObject, new Vector3( lastBoostersPanelX, 349.54f, -60.59f ), 1000 );
 		}
-		if( NGUI_SubStorePanel == storePanelItems )
-		{
+		if( NGUI_SubStorePanel == storePanelItems ) {
 			storeTabItems.spriteName = "StoreIcon_Tab_Pushed";
 			SpringPanel.Begin( storePanelItems.gameObject, new Vector3( lastItemsPanelX, 349.54f, -60.59f ), 1000 );
 		}

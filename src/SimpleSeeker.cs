@@ -718,7 +718,7 @@ public class SimpleSeeker : MonoBehaviour
 		
 		while( state == State.SearchingForEntrance ) {
 			if( agent.remainingDistance < CUT_OFF_DISTANCE ) {
-				state = State.HeadingForInterior;
+				state = GameManager.instance.frontDoorBlocker.activeSelf ? State.IntroBeatDoor : State.HeadingForInterior;
 				agent.Stop();
 				break;
 			}

@@ -27,11 +27,6 @@ namespace UnityEngine
 			get { return center + extents; }
 		}
 
-		public bool Contains(Vector3 point)
-		{
-			return SqrDistance(point) == 0f;
-		}
-
 		public bool Intersects(Bounds other)
 		{
 			return min.x <= other.max.x && max.x >= other.min.x && min.y <= other.max.y && max.y >= other.min.y

@@ -10,7 +10,6 @@ namespace UnityEngine
 		public float depth;
 		public int cullingMask = -1;
 		public float orthographicSize = 20f;
-		public float fieldOfView = 60f;
 
 		public static Camera main
 		{

@@ -1,5 +1,5 @@
 // Part of the engine stand-in, not Unity API: the live objects, the frame loop (Start, Update, coroutines, LateUpdate, triggers,
-// Invoke, Destroy, level loads), scene builders registered by name, and the driver that the host and the tests run.
+// Destroy, level loads), scene builders registered by name, and the driver that the host and the tests run.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,7 +12,6 @@ namespace UnityEngine
 		static readonly List<GameObject> objects = new List<GameObject>();
 		static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
 		static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
-		static readonly List<(MonoBehaviour target, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
 		static string pendingLevel;
 		static bool loading;
 
@@ -26,7 +25,7 @@ namespace UnityEngine
 			builders[name] = builder;
 		}
 
-		// Destroys every object and forgets scenes, time, invokes and the loaded PlayerPrefs (they are read again on next use).
+		// Destroys every object and forgets scenes, time and the loaded PlayerPrefs (they are read again on next use).
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.Where(o => o.transform.parent == null).Reverse().ToArray())
@@ -36,7 +35,6 @@ namespace UnityEngine
 			objects.Clear();
 			builders.Clear();
 			destroyQueue.Clear();
-			invokes.Clear();
 			pendingLevel = null;
 			loading = false;
 			Time.Reset();
@@ -170,16 +168,6 @@ namespace UnityEngine
 			destroyQueue.Add((obj, time));
 		}
 
-		internal static void ScheduleInvoke(MonoBehaviour target, string method, float delay)
-		{
-			invokes.Add((target, method, Time.time + delay));
-		}
-
-		internal static void CancelInvoke(MonoBehaviour target, string method)
-		{
-			invokes.RemoveAll(i => i.target == target && (method == null || i.method == method));
-		}
-
 		static bool Running(MonoBehaviour b)
 		{
 			return !b.destroyed && b.awoken && b.enabled && b.gameObject.activeInHierarchy;
@@ -226,14 +214,6 @@ namespace UnityEngine
 				}
 			}
 			Physics.ProcessTriggers();
-			foreach (var due in invokes.Where(i => i.time <= Time.time + 0.0001f).ToArray())
-			{
-				invokes.Remove(due);
-				if (!due.target.destroyed)
-				{
-					Messages.Call(due.target, due.method, null);
-				}
-			}
 			foreach (var due in destroyQueue.Where(d => d.time <= Time.time + 0.0001f).ToArray())
 			{
 				destroyQueue.Remove(due);

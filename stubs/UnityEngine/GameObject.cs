@@ -234,15 +234,5 @@ namespace UnityEngine
 			}
 			return null;
 		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return Engine.Live().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.Live().Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
-		}
 	}
 }

@@ -96,16 +96,6 @@ namespace UnityEngine
 			return from + (to - from) * Clamp01(t);
 		}
 
-		public static bool Approximately(float a, float b)
-		{
-			return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), float.Epsilon * 8f);
-		}
-
-		public static float Round(float f)
-		{
-			return MathF.Round(f);
-		}
-
 		public static int RoundToInt(float f)
 		{
 			return (int)MathF.Round(f);
@@ -114,11 +104,6 @@ namespace UnityEngine
 		public static int FloorToInt(float f)
 		{
 			return (int)MathF.Floor(f);
-		}
-
-		public static int CeilToInt(float f)
-		{
-			return (int)MathF.Ceiling(f);
 		}
 
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)

@@ -1,5 +1,5 @@
 // Part of the engine stand-in (not Unity API): calls a method by name on a behaviour, at any access level and the most derived first,
-// as Unity does for Awake, Update, SendMessage, Invoke and StartCoroutine(string).
+// as Unity does for Awake, Update, SendMessage and StartCoroutine(string).
 using System;
 using System.Collections.Generic;
 using System.Reflection;

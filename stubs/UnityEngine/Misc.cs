@@ -22,12 +22,6 @@ namespace UnityEngine
 		PlayNow
 	}
 
-	public enum PlayMode
-	{
-		StopSameLayer,
-		StopAll
-	}
-
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute
 	{
@@ -67,11 +61,6 @@ namespace UnityEngine
 		public static int NameToLayer(string layerName)
 		{
 			return Array.IndexOf(names, layerName);
-		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < names.Length ? names[layer] : "";
 		}
 
 		public static implicit operator int(LayerMask mask)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.MonoBehaviour: coroutines by IEnumerator and by name, Invoke, and the per-frame calls made by Engine.
+// Stand-in for UnityEngine.MonoBehaviour: coroutines by IEnumerator and by name; Engine makes the per-frame calls.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -53,26 +53,6 @@ namespace UnityEngine
 			{
 				co.Stop();
 			}
-		}
-
-		public void Invoke(string methodName, float time)
-		{
-			Engine.ScheduleInvoke(this, methodName, time);
-		}
-
-		public void CancelInvoke()
-		{
-			Engine.CancelInvoke(this, null);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			Engine.CancelInvoke(this, methodName);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 	}
 }

@@ -28,7 +28,6 @@ namespace UnityEngine
 		public float acceleration = 8f;
 		public float angularSpeed = 120f;
 		public int walkableMask = -1;
-		public float stoppingDistance;
 		Vector3 target;
 		bool hasPath;
 		bool stopped;
@@ -36,12 +35,6 @@ namespace UnityEngine
 		public bool pathPending
 		{
 			get { return false; }
-		}
-
-		public Vector3 destination
-		{
-			get { return target; }
-			set { SetDestination(value); }
 		}
 
 		public float remainingDistance

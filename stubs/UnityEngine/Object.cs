@@ -94,11 +94,6 @@ namespace UnityEngine
 			return FindObjectsOfType(type).FirstOrDefault();
 		}
 
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			return (T)FindObjectOfType(typeof(T));
-		}
-
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			var found = new List<Object>();
@@ -117,11 +112,6 @@ namespace UnityEngine
 			Array typed = Array.CreateInstance(type, found.Count);
 			Array.Copy(found.ToArray(), typed, found.Count);
 			return (Object[])typed;
-		}
-
-		public static Object Instantiate(Object original)
-		{
-			return Cloner.Clone(original, null, null);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)

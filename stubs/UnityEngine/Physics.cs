@@ -111,8 +111,6 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		public bool isKinematic;
-		public bool useGravity = true;
 		public Vector3 velocity;
 
 		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier)
@@ -187,14 +185,6 @@ namespace UnityEngine
 		{
 			RaycastHit hit;
 			return Linecast(start, end, out hit, layerMask);
-		}
-
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1)
-		{
-			return Colliders(layerMask)
-				.Where(c => c is SphereCollider ? Vector3.Distance(position, c.WorldBounds().center) <= radius + c.WorldBounds().extents.x
-					: c.WorldBounds().SqrDistance(position) <= radius * radius)
-				.OrderBy(c => Vector3.Distance(position, c.transform.position)).ToArray();
 		}
 
 		static bool HasBody(Collider c)

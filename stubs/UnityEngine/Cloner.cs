@@ -138,7 +138,7 @@ namespace UnityEngine
 				copied = l;
 				return true;
 			}
-			if (type.IsSerializable && type.IsClass && !(value is Delegate))
+			if (type.IsDefined(typeof(SerializableAttribute), false) && type.IsClass && !(value is Delegate))
 			{
 				object clone = Activator.CreateInstance(type, true);
 				CopyFields(value, clone, type, map);

@@ -1,4 +1,4 @@
-// Stand-in for FingerGestures' static events: nothing polls input; the host and the tests raise taps, drags and pinches.
+// Stand-in for FingerGestures' static events: nothing polls input; the host and the tests raise taps and drags.
 using UnityEngine;
 
 public static class FingerGestures
@@ -110,46 +110,6 @@ public static class FingerGestures
 			OnFingerDragEnd(0, to);
 		}
 		Up(0, to, downTime);
-		return true;
-	}
-
-	// Two fingers down side by side around center, startGap apart; pinch begin; one pinch move a frame in equal steps until
-	// they are endGap apart (delta: the change of their distance, positive when they spread); pinch end; both fingers up.
-	public static bool Pinch(Vector2 center, float startGap, float endGap, int steps)
-	{
-		touches.Count = 0;
-		Vector2 side = new Vector2(startGap / 2f, 0f);
-		if (!Accepts(0, center - side) || !Accepts(1, center + side))
-		{
-			return false;
-		}
-		steps = Mathf.Max(1, steps);
-		float downTime = Down(0, center - side);
-		Down(1, center + side);
-		Engine.RunFrames(1);
-		if (OnPinchBegin != null)
-		{
-			OnPinchBegin(center - side, center + side);
-		}
-		float gap = startGap;
-		for (int i = 1; i <= steps; i++)
-		{
-			Engine.RunFrames(1);
-			float next = Mathf.Lerp(startGap, endGap, (float)i / steps);
-			side = new Vector2(next / 2f, 0f);
-			if (OnPinchMove != null)
-			{
-				OnPinchMove(center - side, center + side, next - gap);
-			}
-			gap = next;
-		}
-		Engine.RunFrames(1);
-		if (OnPinchEnd != null)
-		{
-			OnPinchEnd(center - side, center + side);
-		}
-		Up(0, center - side, downTime);
-		Up(1, center + side, downTime);
 		return true;
 	}
 

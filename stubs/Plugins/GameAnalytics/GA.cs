@@ -1,11 +1,9 @@
-// Stand-in for the GameAnalytics SDK: design events are printed and kept in GA.sentEvents; nothing is sent.
-using System.Collections.Generic;
+// Stand-in for the GameAnalytics SDK: design events are printed; nothing is sent.
 using UnityEngine;
 
 public class GA : MonoBehaviour
 {
 	public static readonly GA_API API = new GA_API();
-	public static readonly List<string> sentEvents = new List<string>();
 }
 
 public class GA_API
@@ -17,7 +15,6 @@ public class GA_Design
 {
 	public void NewEvent(string eventName)
 	{
-		GA.sentEvents.Add(eventName);
 		Debug.Log("GA event: " + eventName);
 	}
 }

@@ -17,11 +17,6 @@ public class GoogleSkuInfo
 
 public static class GoogleIAB
 {
-	public static void init(string publicKey)
-	{
-		Debug.Log("GoogleIAB.init: billing supported (stand-in, takes no payment)");
-		GoogleIABManager.billingSupported();
-	}
 
 	public static void queryInventory(string[] skus)
 	{

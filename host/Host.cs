@@ -38,6 +38,11 @@ namespace ReKillers.Host
 					Drag(words[1], Number(words[2]), Number(words[3]));
 					break;
 				case "touch":
+					if (Camera.main == null)
+					{
+						Engine.Log("nothing to touch: no camera");
+						break;
+					}
 					FingerGestures.Tap(ScreenPoint(Number(words[1]), Number(words[2])));
 					break;
 				case "slide":

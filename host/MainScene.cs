@@ -85,14 +85,19 @@ namespace ReKillers.Host
 			return slider;
 		}
 
-		// Night n's button ("Night<n>") with its lock, high score label, shield name and score table button ("ScoreTable<n>").
+		// Night n's button ("Night<n>") with its lock, its lock label ("NightLock<n>"), high score label, shield name and score table
+		// button ("ScoreTable<n>").
 		static void Night(Transform list, int night)
 		{
 			MenuCommand button = Button<MenuCommand>("Night" + (night + 1), list);
 			button.gameObject.AddComponent<NightSelectButtonLock>().nightIndex = night;
-			button.gameObject.AddComponent<NightSelectLock>().nightIndex = night;
 			button.transform.localPosition = new Vector3(300f * night, 0f, 0f);
 			Transform t = button.transform;
+			NightSelectLock nightLock = Add<UILabel>("NightLock" + (night + 1), t).gameObject.AddComponent<NightSelectLock>();
+			nightLock.nightIndex = night;
+			nightLock.lockedText = "LOCKED";
+			nightLock.currentText = "CURRENT";
+			nightLock.unlockedText = "SURVIVED";
 			Add<UILabel>("NightScore" + (night + 1), t).gameObject.AddComponent<NightSelectScore>().nightIndex = night;
 			Add<UILabel>("NightShield" + (night + 1), t).gameObject.AddComponent<NightSelectShieldName>().nightIndex = night;
 			MenuCommand scoreTable = Button<MenuCommand>("ScoreTable" + (night + 1), t);

@@ -424,6 +424,8 @@ namespace ReKillers.Host
 			gm.gameWonPanel = Add<GameWonPanel>("gameWonPanel", root, false);
 			gm.gameWonPanel.finishButton = CommandButton(Command.ExitGameNoConfirm, gm.gameWonPanel.transform);
 			Fill(gm.gameWonPanel);
+			// The heading glints once the nights are counted (GameWonPanel.finish enables it).
+			gm.gameWonPanel.totalScoreLabelHeading.gameObject.AddComponent<SparkleText>().enabled = false;
 		}
 
 		// The panel over a selected ReKiller: upgrade, sell, help and the booster ring, with their labels.
@@ -437,6 +439,8 @@ namespace ReKillers.Host
 			gm.upgradeButton.gameObject.AddComponent<ZoneWaveUnlock>().tutorialStates = new[] { Tutorial.State.WaitingForBatterUpgrade };
 			gm.sellButton.gameObject.AddComponent<ZoneWaveUnlock>().tutorialStates = new[] { Tutorial.State.WaitingForBatterSell };
 			gm.boosterButton = CommandButton(Command.ToggleBoosterRing, panel);
+			// Boosters aren't available until night 2 (MenuManager).
+			gm.boosterButton.gameObject.AddComponent<ZoneWaveUnlock>().zoneNum = 2;
 			CommandButton(Command.DefenderHelp, panel);
 			foreach (string name in new[] { "costToUpgradeLabel", "costToSellLabel", "statsLabel", "statsValueLabel", "boosterLabel",
 				"helpSellLabel", "helpUpgradeLabel", "helpBoosterLabel", "rageLabel" })

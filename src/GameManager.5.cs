@@ -138,7 +138,13 @@ public partial class GameManager : MonoBehaviour
         PlayerPrefsX.Save();
       }
     }
-    if (!PlayerPrefsX.GetBool("Z1TutorialFinished"))
+    if (zoneNum >= GameDefs.zoneAwards.Length)
+    {
+      // A checkpoint past the last night: the game is won, as AwardMenuState ends it.
+      iTween.CameraFadeTo(iTween.Hash("amount", 0, "time", 1f));
+      state = GameManager.State.GameWon;
+    }
+    else if (!PlayerPrefsX.GetBool("Z1TutorialFinished"))
     {
       state = GameManager.State.IntroCinema;
       int i = 0;

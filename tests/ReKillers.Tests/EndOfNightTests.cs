@@ -106,6 +106,17 @@ namespace ReKillers.Tests
 			Assert.True(Active("gameWonPanel"));
 			Assert.Equal(GameDefs.zoneAwards.Length, game.zoneNum);
 			Assert.StartsWith("CONGRATULATIONS!", game.gameWonPanel.title.text);
+			Run("wait 70", "tap ExitGameNoConfirm", "wait 2");
+			Assert.Equal("mainScene", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void ContinueAfterTheGameIsWonShowsTheGameWonPanelAgain()
+		{
+			StartNight(zone: GameDefs.zoneAwards.Length);
+			Assert.True(Active("gameWonPanel"));
+			Run("wait 80", "tap ExitGameNoConfirm", "wait 2");
+			Assert.Equal("mainScene", Application.loadedLevelName);
 		}
 	}
 }

@@ -73,6 +73,9 @@ namespace ReKillers.Tests
 			Assert.Contains("label NightScore1: 5,000", log);
 			Assert.Contains("label NightShield1: PLATINUM", log);
 			Assert.Contains("label NightShield3: PROGRESS", log);
+			Assert.Contains("label NightLock2: SURVIVED", log);
+			Assert.Contains("label NightLock3: CURRENT", log);
+			Assert.Contains("label NightLock4: LOCKED", log);
 			Assert.False(Active("ScoreTable4"));
 
 			Run("tap Night4");

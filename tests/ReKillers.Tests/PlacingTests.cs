@@ -73,6 +73,7 @@ namespace ReKillers.Tests
 			Assert.Equal("75", Label("costToUpgradeLabel"));
 			Assert.Equal("50", Label("costToSellLabel"));
 			Assert.StartsWith("1s", Label("statsValueLabel"));
+			Assert.False(Active("ToggleBoosterRing"));
 
 			Run("tap UpgradeDefender", "wait 1");
 			Assert.Equal(1, Defender().level);
@@ -100,7 +101,7 @@ namespace ReKillers.Tests
 		[Fact]
 		public void AnUnownedBoosterIsRefusedAndAnOwnedOneMovesToTheChosenReKiller()
 		{
-			StartNight(money: 500);
+			StartNight(zone: 1, money: 500);
 			Run("drag Batter 1 -3", "wait 1", "drag Handgun 5 -3", "wait 1");
 			Run("touch 1 -3", "wait 1", "tap ToggleBoosterRing", "wait 1");
 			Assert.True(Active("BoosterArmor"));

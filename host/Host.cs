@@ -96,8 +96,9 @@ namespace ReKillers.Host
 			return true;
 		}
 
-		// Presses the named button as UICamera would, then drags a finger from the bottom of the screen to the ground point X,Z and lets go.
-		public static void Drag(string name, float x, float z)
+		// Presses the named button as UICamera would, then drags a finger from the bottom of the screen to the ground point X,Z, a step a
+		// frame, and lets go.
+		public static void Drag(string name, float x, float z, int steps = 10)
 		{
 			GameObject target = Pressable(name);
 			if (target == null)
@@ -106,7 +107,7 @@ namespace ReKillers.Host
 				return;
 			}
 			target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			FingerGestures.Drag(new Vector2(UnityEngine.Screen.width / 2f, 0f), ScreenPoint(x, z), 10);
+			FingerGestures.Drag(new Vector2(UnityEngine.Screen.width / 2f, 0f), ScreenPoint(x, z), steps);
 			target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		}
 

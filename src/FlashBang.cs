@@ -139,6 +139,7 @@ public class FlashBang : SimpleTrap
 			// Do The job
 			if (validPlacement) {
 				
+				StopCoroutine("Countdown");
 				StartCoroutine(doEffect());
 				
 					

@@ -173,7 +173,7 @@ public partial class GameManager : MonoBehaviour
 				powerButtons[0].gameObject.SetActive( true );
 				powerLabels[0].gameObject.SetActive( true );
 				powerLabels[0].text = PlayerPrefsX.GetInt("NumFlashBangs").ToString();
-				trapLabels[0].enabled = powerButtons[0].enabled = true;
+				powerLabels[0].enabled = powerButtons[0].enabled = true;
 				powerChargeButtons[0].gameObject.SetActive( true );
 			}
 			else
@@ -187,7 +187,7 @@ public partial class GameManager : MonoBehaviour
 				powerButtons[1].gameObject.SetActive( true );
 				powerLabels[1].gameObject.SetActive( true );
 				powerLabels[1].text = PlayerPrefsX.GetInt("NumFireRains").ToString();
-				trapLabels[1].enabled = powerButtons[1].enabled = true;
+				powerLabels[1].enabled = powerButtons[1].enabled = true;
 				powerChargeButtons[1].gameObject.SetActive( true );
 			}
 			else
@@ -201,7 +201,7 @@ public partial class GameManager : MonoBehaviour
 				powerButtons[2].gameObject.SetActive( true );
 				powerLabels[2].gameObject.SetActive( true );
 				powerLabels[2].text = PlayerPrefsX.GetInt("NumNukes").ToString();
-				trapLabels[2].enabled = powerButtons[2].enabled = true;
+				powerLabels[2].enabled = powerButtons[2].enabled = true;
 				powerChargeButtons[2].gameObject.SetActive( true );
 			}
 			else
@@ -570,7 +570,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		for( int i = 0; i < currentSpawners.Count; i++ )
 		{
-			Destroy(currentSpawners[i]);
+			PoolManager.Pools["Pool_Standard"].Despawn(currentSpawners[i].transform);
 		}
 		currentSpawners.Clear();
 		for( int i = 0; i < currentZombies.Count; i++ )
@@ -584,7 +584,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		for( int i = 0; i < currentSpawners.Count; i++ )
 		{
-			Destroy(currentSpawners[i]);
+			PoolManager.Pools["Pool_Standard"].Despawn(currentSpawners[i].transform);
 		}
 		currentSpawners.Clear();
 		for( int i = 0; i < currentZombies.Count; i++ )

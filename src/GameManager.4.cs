@@ -667,7 +667,7 @@ public partial class GameManager : MonoBehaviour {
 			
 			if(showStore) {
 				oldMask = Camera.main.cullingMask;
-				Camera.main.cullingMask &= 0 << LayerMask.NameToLayer("Default");
+				Camera.main.cullingMask &= ~(1 << LayerMask.NameToLayer("Default"));
 				
 				NGUI_StorePanel.alpha = 0f;
 				TweenAlpha.Begin(NGUI_StorePanel.gameObject, 0.3f, 1f);

@@ -487,7 +487,7 @@ public partial class GameManager : MonoBehaviour
         showingStore = true;
         GA.API.Design.NewEvent("OpenStore:ZoneLostMenu");
         oldMask = Camera.main.cullingMask;
-        Camera.main.cullingMask &= 0 << LayerMask.NameToLayer("Default");
+        Camera.main.cullingMask &= ~(1 << LayerMask.NameToLayer("Default"));
         TweenAlpha.Begin(this.NGUI_ZoneLostPanel.gameObject, 0.3f, 0f);
         showStore = false;
         this.NGUI_StorePanel.GetComponent<UIAnchor>().relativeOffset = new Vector2(this.NGUI_StorePanel.GetComponent<UIAnchor>().relativeOffset.x, -1f);

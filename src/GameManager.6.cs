@@ -101,7 +101,7 @@ public partial class GameManager : MonoBehaviour
 			state = State.GameWon;
 		}
 
-		if(state != State.RestartGame && state != State.RestartGame){
+		if(state != State.RestartGame && state != State.GameWon){
 			AudioController.StopMusic(1f);
        	 	AudioController.PlayMusicPlaylist();
 		}
@@ -373,7 +373,7 @@ public partial class GameManager : MonoBehaviour
             {
                 float delay = 12.5f;
 
-                showToastMessage("[[ffd000]]2X Points Booster[ffffff] now available!", "Icon_Booster_2xPoints", true, "unlocked", 3f);
+                showToastMessage("[ffd000]2X Points Booster[ffffff] now available!", "Icon_Booster_2xPoints", true, "unlocked", 3f);
                 showToastMessage("To apply it, select a ReKiller then tap the booster icon.", "Icon_Booster_None", true, null, 6f);
                 showToastMessage("Boosters last forever, but only affect one ReKiller at a time.", null, true, null, 9f);
 

@@ -84,6 +84,12 @@ public class GameWonPanel : MonoBehaviour {
 			nightScoreLabel.color = tmpColor;
 			nightMedalLabel.color = tmpColor;
 		}
+		else
+		{
+			nightMedalLabel.text = string.Empty;
+			nightScoreLabel.color = Color.white;
+			nightMedalLabel.color = Color.white;
+		}
 		nightScoreLabel.text = PlayerPrefsX.GetInt("NightHighScore"+i,0).ToString("n0");
 		
 		iTween.MoveTo(nightGrid.gameObject, iTween.Hash("x", -281.9, "time" ,1f, "islocal",true));
@@ -125,7 +131,7 @@ public class GameWonPanel : MonoBehaviour {
 		if(PlayerPrefsX.GetInt("NightHighScore"+i,0) >= AppManager.instance.achievements.scoreDefs[i].platScore ||
 		   PlayerPrefsX.GetInt("NightHighScore"+i,0) >= AppManager.instance.achievements.scoreDefs[i].goldScore)
 		{
-			int randomAward = Random.Range(0,5);
+			int randomAward = Random.Range(0,6);
 			switch(randomAward)
 			{	
 				case 0:

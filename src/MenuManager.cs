@@ -497,7 +497,10 @@ public class MenuManager : MonoBehaviour
 			{
 				EtceteraAndroid.showAlert( "Google Game Services", "Sign out of Google Game Services? Leaderboards and Achievements will no longer be tracked.", "Sign Out", "Cancel" );
 			}
-			PlayGameServices.authenticate();
+			else
+			{
+				PlayGameServices.authenticate();
+			}
 		}
 	}
 
@@ -579,6 +582,18 @@ public class MenuManager : MonoBehaviour
 		}
 		gemCountLabel.text = AppManager.instance.gemBalance.ToString("n0");
 		NextState();
+	}
+
+	private void OnDestroy()
+	{
+		FingerGestures.OnFingerDown -= this.FingerGestures_OnFingerDown;
+		FingerGestures.OnFingerUp -= this.FingerGestures_OnFingerUp;
+		FingerGestures.OnFingerLongPress -= this.FingerGestures_OnFingerLongPress;
+		FingerGestures.OnFingerTap -= this.FingerGestures_OnFingerTap;
+		FingerGestures.OnFingerSwipe -= this.FingerGestures_OnFingerSwipe;
+		FingerGestures.OnFingerDragBegin -= this.FingerGestures_OnFingerDragBegin;
+		FingerGestures.OnFingerDragMove -= this.FingerGestures_OnFingerDragMove;
+		FingerGestures.OnFingerDragEnd -= this.FingerGestures_OnFingerDragEnd;
 	}
 	
     // Update is called once per frame

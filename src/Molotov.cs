@@ -132,6 +132,7 @@ public class Molotov : SimpleTrap
 			// Do move
 			if (validPlacement) {
 				
+				StopCoroutine("Countdown");
 				StartCoroutine(doEffect());					
 			}
 						

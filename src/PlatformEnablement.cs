@@ -12,6 +12,12 @@ public class PlatformEnablement : MonoBehaviour {
     public bool enable_windowsPhone = true;
 	
 	void Start () {
+#if UNITY_IPHONE
+		gameObject.SetActive(enable_iPhone);
+#elif UNITY_WP8
+		gameObject.SetActive(enable_windowsPhone);
+#else
 		gameObject.SetActive(enable_android);
+#endif
 	}
 }

@@ -153,7 +153,7 @@ public class ProximityMine : SimpleTrap
 			PoolManager.Pools["Pool_Standard"].SpawnEffect(triggerEffect.transform, new Vector3(transform.position.x, 0.5f, transform.position.z), triggerEffect.transform.rotation, true);
 		}
 		
-		PoolManager.Pools["Pool_Standard"].Spawn(lightExplosionEffect, new Vector3(transform.position.x, 0.5f, transform.position.z), triggerEffect.transform.rotation);
+		PoolManager.Pools["Pool_Standard"].Spawn(lightExplosionEffect, new Vector3(transform.position.x, 0.5f, transform.position.z), lightExplosionEffect.rotation);
 		        		
         // Play explosion audio
         if (!string.IsNullOrEmpty(explosionSoundName))

@@ -1183,6 +1183,7 @@ public class SimpleDefender : Placeable
 		for(int x=0; x < verts.Length; x++)
 			verts[x] = new Vector3(v2_verts[x].x, 0.02f, v2_verts[x].y);
 		
+		Destroy(GameManager.instance.rangeMesh.GetComponent<MeshFilter>().sharedMesh);
 		Mesh m 							= new Mesh();
 		GameManager.instance.rangeMesh.GetComponent<MeshFilter>().sharedMesh = m;
 		m.vertices 						= verts;

@@ -103,6 +103,7 @@ public class SimpleSeeker : MonoBehaviour
 	
 	private float tarTimer = -1.0f;
 	private float stunTimer;
+	private float baseAngularSpeed;
 	
 	private Vector3 lastExplosionPos;
 	private Renderer[] renderers;
@@ -477,6 +478,7 @@ public class SimpleSeeker : MonoBehaviour
 		closetTarget = GameObject.Find("ClosetTarget");
 
 		agent = GetComponent<NavMeshAgent>();
+		baseAngularSpeed = agent.angularSpeed;
 		
 		if( animation["Pain"] != null ) {
 			animation["Pain"].layer = 1;
@@ -653,7 +655,7 @@ public class SimpleSeeker : MonoBehaviour
 		health = levels[m_level].healthAmount;
 		agent.speed = levels[m_level].agentSpeed;
 		agent.speed *= GameManager.instance.zombieSpeedScale;
-		agent.angularSpeed *= GameManager.instance.zombieSpeedScale;
+		agent.angularSpeed = baseAngularSpeed * GameManager.instance.zombieSpeedScale;
 		
 		foreach( Renderer renderer in renderers )
 		{
@@ -799,7 +801,7 @@ public class SimpleSeeker : MonoBehaviour
 			animation.CrossFade( levels[m_level].animMoveNames[animMoveIndex], 1f );
 		}
 		
-		agent.walkableMask = agent.walkableMask ^ 1;
+		agent.walkableMask = agent.walkableMask & ~1;
 
 		if( numRetargets <= 1 )
 		{
@@ -1056,6 +1058,9 @@ public class SimpleSeeker : MonoBehaviour
 		{
 			stunTimer += Time.deltaTime;
 			if( stunTimer >= 10f ) {
+				if( attacker ) {
+					attacker.gameObject.GetComponent<SimpleDefender>().onRemovedFromPlay -= AttackerRemoved;
+				}
 				attacker = null;
 				NavMeshHit hit;
 				agent.SamplePathPosition( -1, 0f, out hit );

@@ -231,6 +231,7 @@ public class SimpleTrap : Placeable
         for (int i = 0; i < vertices.Length; i++) vertices[i] = new Vector3(p[i].x, 0.05f, p[i].y);
 
         // Create the mesh
+        Destroy(GameManager.instance.rangeMesh.GetComponent<MeshFilter>().sharedMesh);
         Mesh msh = new Mesh();
         GameManager.instance.rangeMesh.GetComponent<MeshFilter>().sharedMesh = msh;
         msh.vertices = vertices;

@@ -40,7 +40,7 @@ public class ZoneLostPanel : MonoBehaviour
                     randomIndex = Random.Range(0, GameDefs.TIP_START_INDEX);
                 }
                 else {
-                    randomIndex = Random.Range(0, GameDefs.tipDefs.Length);
+                    randomIndex = Random.Range(GameDefs.TIP_START_INDEX, GameDefs.tipDefs.Length);
                 }
             }
 

@@ -14,7 +14,7 @@ public class ZoneWaveUnlock : MonoBehaviour
             return true;
         }
 
-        if(zoneNum >= this.zoneNum && waveNum >= this.waveNum)
+        if(zoneNum > this.zoneNum || (zoneNum == this.zoneNum && waveNum >= this.waveNum))
             return true;
 
         return false;

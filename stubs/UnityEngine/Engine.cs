@@ -236,7 +236,12 @@ namespace UnityEngine
 			var go = obj as GameObject;
 			if (go == null)
 			{
-				var c = (Component)obj;
+				// An asset such as a Mesh is simply gone.
+				if (!(obj is Component c))
+				{
+					obj.destroyed = true;
+					return;
+				}
 				if (c is Transform)
 				{
 					return;

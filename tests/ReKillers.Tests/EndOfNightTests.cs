@@ -113,9 +113,14 @@ namespace ReKillers.Tests
 		[Fact]
 		public void ContinueAfterTheGameIsWonShowsTheGameWonPanelAgain()
 		{
+			PlayerPrefsX.SetInt("NightHighScore0", new Achievements().scoreDefs[0].platScore);
 			StartNight(zone: GameDefs.zoneAwards.Length);
 			Assert.True(Active("gameWonPanel"));
-			Run("wait 80", "tap ExitGameNoConfirm", "wait 2");
+			Run("wait 80");
+			// The last night, with no score, shows no medal of its own: not the first night's.
+			Assert.Equal("NIGHT 11", game.gameWonPanel.nightLabel.text);
+			Assert.Equal("", game.gameWonPanel.nightMedalLabel.text);
+			Run("tap ExitGameNoConfirm", "wait 2");
 			Assert.Equal("mainScene", Application.loadedLevelName);
 		}
 	}

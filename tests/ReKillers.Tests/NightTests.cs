@@ -48,10 +48,20 @@ namespace ReKillers.Tests
 			Assert.True(Active("CallWave"));
 			Assert.Null(GameObject.Find("Zombie_MaleGeneric(Clone)001"));
 
+			game.zombieSpeedScale = 2f;
 			Run("tap CallWave", "wait 2");
 			Assert.Equal("ZOMBIES INCOMING!", game.titleMessage.label.text);
 			Run("wait 1");
-			Assert.Single(game.currentZombies);
+			SimpleSeeker zombie = Assert.Single(game.currentZombies);
+			// Twice an agent's 120 degrees a second, however often the zombie's level is synced.
+			Assert.Equal(2f * 120f, zombie.agent.angularSpeed);
+
+			// A button that unlocks at night 1, wave 5 is open on every wave of a later night.
+			ZoneWaveUnlock unlock = GameObject.Find("Handgun").GetComponent<ZoneWaveUnlock>();
+			unlock.zoneNum = 1;
+			unlock.waveNum = 5;
+			game.syncUI(true);
+			Assert.True(Active("Handgun"));
 		}
 
 		[Fact]
@@ -90,6 +100,8 @@ namespace ReKillers.Tests
 		public void RestartAsksFirstThenStartsTheNightOverAtWaveOne()
 		{
 			StartNight(zone: 0, wave: 2, money: 900);
+			Run("tap CallWave", "wait 3");
+			Transform spawner = ((ZombieSpawner)Object.FindObjectOfType(typeof(ZombieSpawner))).transform;
 			Run("tap EnterPauseMenu", "wait 1", "tap RestartGame", "wait 1");
 			Assert.True(Active("confirmPanel"));
 			Run("tap cancelButton", "wait 1");
@@ -100,6 +112,7 @@ namespace ReKillers.Tests
 			Assert.Equal(0, game.waveNum);
 			Assert.Equal(GameDefs.zoneDefs[0].startMoney, game.currentMoney);
 			Assert.Equal(0, PlayerPrefsX.GetInt("CurrentWave"));
+			Assert.False(PoolManager.Pools["Pool_Standard"].IsSpawned(spawner));
 			Assert.Equal(GameDefs.zoneDefs[0].startMoney, PlayerPrefsX.GetInt("PlayerMoney"));
 		}
 

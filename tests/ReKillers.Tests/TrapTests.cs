@@ -123,6 +123,20 @@ namespace ReKillers.Tests
 		}
 
 		[Fact]
+		public void ACorpseCocktailDroppedJustBeforeItsAutoCancelStillGoesOff()
+		{
+			StartNightWith(("NumFireRains", 1));
+			Run("tap CallWave");
+			WaitUntil(() => game.currentZombies.Count > 0 && Zombie().transform.position.z > -16f);
+			// A slow drag of 5.5 s, of the 6 before the cocktail cancels itself, to where the zombie walks meanwhile.
+			Host.Host.Drag("Molotov", 0f, -4f, 165);
+			Run("wait 1.5");
+			Assert.True(Zombie().isBurning());
+			Assert.Equal(1, PlayerPrefsX.GetInt("AchievementCorpseCocktailUses"));
+			Assert.DoesNotContain((Transform[])UnityEngine.Object.FindObjectsOfType(typeof(Transform)), t => t.name.StartsWith("PowerThrown(Clone)"));
+		}
+
+		[Fact]
 		public void AZombBombGoesOffAfterItsCountdownAndKillsTheZombiesInRange()
 		{
 			StartNightWith(("NumNukes", 1));

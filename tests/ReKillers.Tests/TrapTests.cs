@@ -112,24 +112,14 @@ namespace ReKillers.Tests
 		}
 
 		[Fact]
-		public void ACorpseCocktailGoesOffAfterItsCountdownAndSetsTheZombiesInRangeBurning()
-		{
-			StartNightWith(("NumFireRains", 1));
-			ThrowAtTheZombie("Molotov");
-			Assert.False(Zombie().isBurning());
-			Run("wait 1.5");
-			Assert.True(Zombie().isBurning());
-			Assert.Equal(1, PlayerPrefsX.GetInt("AchievementCorpseCocktailUses"));
-		}
-
-		[Fact]
-		public void ACorpseCocktailDroppedJustBeforeItsAutoCancelStillGoesOff()
+		public void ACorpseCocktailDroppedJustBeforeItsAutoCancelGoesOffAndSetsTheZombiesInRangeBurning()
 		{
 			StartNightWith(("NumFireRains", 1));
 			Run("tap CallWave");
 			WaitUntil(() => game.currentZombies.Count > 0 && Zombie().transform.position.z > -16f);
 			// A slow drag of 5.5 s, of the 6 before the cocktail cancels itself, to where the zombie walks meanwhile.
 			Host.Host.Drag("Molotov", 0f, -4f, 165);
+			Assert.False(Zombie().isBurning());
 			Run("wait 1.5");
 			Assert.True(Zombie().isBurning());
 			Assert.Equal(1, PlayerPrefsX.GetInt("AchievementCorpseCocktailUses"));

@@ -216,7 +216,7 @@ public partial class GameManager : MonoBehaviour {
 	public Transform selectedEffect;
 	public Transform upgradeEffect;
 
-	// Tuning values; the game's own are lost, so these are plain ones.
+	// Tuning values and debug switches.
 	public bool alwaysShowDefenders;
 	public bool alwaysShowHealth;
 	public float attackGoalIgnoreDistance = 3f;
@@ -293,7 +293,7 @@ public partial class GameManager : MonoBehaviour {
 	public int zoneNum;
 	private ZoneState zoneState;
 
-	// What the missing methods need: the store tabs as the menu has them, the flash sprite and the blood effect.
+	// The store tabs and where each was scrolled to, the flash sprite and the blood effect.
 	public UISprite storeTabBoosters;
 	public UISprite storeTabGems;
 	public UISprite storeTabElites;

@@ -38,67 +38,67 @@ public partial class GameManager : MonoBehaviour
     state = GameManager.State.PlayingZone;
     if (this.zoneNum == 0)
     {
-      this.currentMoney = Mathf.Clamp(this.currentMoney, 0, 884);
+      this.currentMoney = Mathf.Clamp(this.currentMoney, 0, GameDefs.MAX_COINS_Z1);
     }
     else
     {
       if (this.zoneNum == 1)
       {
-        this.currentMoney = Mathf.Clamp(this.currentMoney, 0, 2170);
+        this.currentMoney = Mathf.Clamp(this.currentMoney, 0, GameDefs.MAX_COINS_Z2);
       }
       else
       {
         if (this.zoneNum == 2)
         {
-          this.currentMoney = Mathf.Clamp(this.currentMoney, 0, 3830);
+          this.currentMoney = Mathf.Clamp(this.currentMoney, 0, GameDefs.MAX_COINS_Z3);
         }
         else
         {
           if (this.zoneNum == 3)
           {
-            this.currentMoney = Mathf.Clamp(this.currentMoney, 0, 5342);
+            this.currentMoney = Mathf.Clamp(this.currentMoney, 0, GameDefs.MAX_COINS_Z4);
           }
           else
           {
             if (this.zoneNum == 4)
             {
-              this.currentMoney = Mathf.Clamp(this.currentMoney, 0, 8484);
+              this.currentMoney = Mathf.Clamp(this.currentMoney, 0, GameDefs.MAX_COINS_Z5);
             }
             else
             {
               if (this.zoneNum == 5)
               {
-                this.currentMoney = Mathf.Clamp(this.currentMoney, 0, 12488);
+                this.currentMoney = Mathf.Clamp(this.currentMoney, 0, GameDefs.MAX_COINS_Z6);
               }
               else
               {
                 if (this.zoneNum == 6)
                 {
-                  this.currentMoney = Mathf.Clamp(this.currentMoney, 0, 18004);
+                  this.currentMoney = Mathf.Clamp(this.currentMoney, 0, GameDefs.MAX_COINS_Z7);
                 }
                 else
                 {
                   if (this.zoneNum == 7)
                   {
-                    this.currentMoney = Mathf.Clamp(this.currentMoney, 0, 29686);
+                    this.currentMoney = Mathf.Clamp(this.currentMoney, 0, GameDefs.MAX_COINS_Z8);
                   }
                   else
                   {
                     if (this.zoneNum == 8)
                     {
-                      this.currentMoney = Mathf.Clamp(this.currentMoney, 0, 34144);
+                      this.currentMoney = Mathf.Clamp(this.currentMoney, 0, GameDefs.MAX_COINS_Z9);
                     }
                     else
                     {
                       if (this.zoneNum == 9)
                       {
-                        this.currentMoney = Mathf.Clamp(this.currentMoney, 0, 43432);
+                        this.currentMoney = Mathf.Clamp(this.currentMoney, 0, GameDefs.MAX_COINS_Z10);
                       }
                       else
                       {
                         if (this.zoneNum == 10)
                         {
-                          this.currentMoney = Mathf.Clamp(this.currentMoney, 0, 70334);
+                          this.currentMoney = Mathf.Clamp(this.currentMoney, 0, GameDefs.MAX_COINS_Z11);
                         }
                       }
                     }

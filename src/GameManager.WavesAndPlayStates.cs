@@ -11,7 +11,7 @@ public partial class GameManager : MonoBehaviour {
 		showToastMessage("[ffd000]Drag[ffffff] to move around.  [ffd000]Pinch[ffffff] to zoom.");
 		yield return new WaitForSeconds(5f);
 		
-		if(PlayerPrefsX.GetInt("TutorialMaxAwards", 0) < 3) {
+		if(PlayerPrefsX.GetInt("TutorialMaxAwards", 0) < GameDefs.MAX_TUTORIAL_AWARDS) {
 			PlayerPrefsX.SetInt("TutorialMaxAwards", PlayerPrefsX.GetInt("TutorialMaxAwards", 0) + 1);
 			showToastMessage("You earned a [ffd000]Walker Mine[ffffff] for completing the tutorial!", "StoreIcon_PowerUp_ExplosiveMine", true, "unlocked");
 			PlayerPrefsX.SetInt("NumProximityMines", PlayerPrefsX.GetInt("NumProximityMines") + 1);

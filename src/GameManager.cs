@@ -536,7 +536,7 @@ public partial class GameManager : MonoBehaviour {
 			
 		} else if ( command == GameCommandEnum.SkipTutorial ) {
 			GA.API.Design.NewEvent ("SkipTutorialPrompt");
-			if ( PlayerPrefsX.GetInt("TutorialMaxAwards", 0) < 3 ) {
+			if ( PlayerPrefsX.GetInt("TutorialMaxAwards", 0) < GameDefs.MAX_TUTORIAL_AWARDS ) {
 				NGUI_PauseMenuCamera.gameObject.SetActive(true);
 				confirmButtonText.text = "Skip";
 				cancelButtonText.text = "Cancel";

@@ -143,7 +143,7 @@ public partial class GameManager : MonoBehaviour
         toastBackground.enabled = true;
         nightTitlePanel.displayTime = 3.5f;
         nightTitlePanel.delayTime = 19f;
-        nightTitlePanel.nightLabel.text = "NIGHT " + ((int)(zoneNum+1)).ToString() + "\n[ff0000]" + GameDefs.zoneDefs[zoneNum].zoneDesc;
+        nightTitlePanel.nightLabel.text = "NIGHT " + (zoneNum+1).ToString() + "\n[ff0000]" + GameDefs.zoneDefs[zoneNum].zoneDesc;
         nightTitlePanel.gameObject.SetActive(true);
 
         AudioController.Play("zombieMoanIntro", 1f, 10f);
@@ -319,8 +319,8 @@ public partial class GameManager : MonoBehaviour
         pickupUnusedTraps();
         saveCheckpoint(true);    // save the failed level
 
-        GA.API.Design.NewEvent("Lost:Zone" + ((int)(zoneNum + 1)).ToString());
-        GA.API.Design.NewEvent("Lost:Zone" + ((int)(zoneNum + 1)).ToString() + "Wave" + ((int)(waveNum + 1)).ToString());
+        GA.API.Design.NewEvent("Lost:Zone" + (zoneNum + 1).ToString());
+        GA.API.Design.NewEvent("Lost:Zone" + (zoneNum + 1).ToString() + "Wave" + (waveNum + 1).ToString());
         lockInput = true;
 		DeselectCurrentSelection();
 		DropPlaceable(false);
@@ -367,7 +367,7 @@ public partial class GameManager : MonoBehaviour
 		DeselectCurrentSelection();
 		DropPlaceable(false);
 		CleanUp();
-		titleMessage.displayTitle("NIGHT " + ((int)(zoneNum)).ToString() + " SURVIVED!", 1.2f, 0.7f, 2f, 0.6f, 1f, true, iTweenTitle.Style.Normal);
+		titleMessage.displayTitle("NIGHT " + zoneNum.ToString() + " SURVIVED!", 1.2f, 0.7f, 2f, 0.6f, 1f, true, iTweenTitle.Style.Normal);
 		AudioController.StopMusic(2f);
 		AudioController.Play("successMusic");
 		while (state == GameManager.State.ZoneWon)
@@ -488,7 +488,7 @@ public partial class GameManager : MonoBehaviour
 	private void waveWon ()
 	{
 		if ( onWaveWon != null ) this.onWaveWon();
-        GA.API.Design.NewEvent("Won:Zone" + ((int)(zoneNum+1)).ToString() + "Wave" + ((int)(waveNum+1)).ToString());
+        GA.API.Design.NewEvent("Won:Zone" + (zoneNum+1).ToString() + "Wave" + (waveNum+1).ToString());
         AppManager.instance.achievements.reportWaveWon( waveNum );
 		
 		waveNum += 1;
@@ -504,7 +504,7 @@ public partial class GameManager : MonoBehaviour
 
 	private void zoneWon()
 	{
-		GA.API.Design.NewEvent("Won:Zone" + ((int)(zoneNum + 1)).ToString());
+		GA.API.Design.NewEvent("Won:Zone" + (zoneNum + 1).ToString());
 		NGUI_ZoneCompletePanel.GetComponent<ZoneWonPanel>().setData(	zoneNum,
 		                                                            	scoreThisZone,
 		                                                            	zombiesKilledThisZone,
@@ -519,16 +519,16 @@ public partial class GameManager : MonoBehaviour
 			PlayerPrefsX.SetBool ("NightPerfectBanner" + zoneNum.ToString (), (numZombiesBreachedThisZone == 0));
 			if (scoreThisZone >= AppManager.instance.achievements.scoreDefs [zoneNum].platScore) {
 				PlayerPrefsX.SetInt ("NightHighShield" + zoneNum.ToString (), 3);
-				GA.API.Design.NewEvent("BadgeAwarded:Zone" + ((int)(zoneNum + 1)).ToString() + ":Platinum");
+				GA.API.Design.NewEvent("BadgeAwarded:Zone" + (zoneNum + 1).ToString() + ":Platinum");
 			} else if (scoreThisZone >= AppManager.instance.achievements.scoreDefs [zoneNum].goldScore) {
 				PlayerPrefsX.SetInt ("NightHighShield" + zoneNum.ToString (), 2);
-				GA.API.Design.NewEvent("BadgeAwarded:Zone" + ((int)(zoneNum + 1)).ToString() + ":Gold");
+				GA.API.Design.NewEvent("BadgeAwarded:Zone" + (zoneNum + 1).ToString() + ":Gold");
 			} else if (scoreThisZone >= AppManager.instance.achievements.scoreDefs [zoneNum].silverScore) {
 				PlayerPrefsX.SetInt ("NightHighShield" + zoneNum.ToString (), 1);
-				GA.API.Design.NewEvent("BadgeAwarded:Zone" + ((int)(zoneNum + 1)).ToString() + ":Silver");
+				GA.API.Design.NewEvent("BadgeAwarded:Zone" + (zoneNum + 1).ToString() + ":Silver");
 			}else {
 				PlayerPrefsX.SetInt ("NightHighShield" + zoneNum.ToString (), 0);
-				GA.API.Design.NewEvent("BadgeAwarded:Zone" + ((int)(zoneNum + 1)).ToString() + ":Bronze");
+				GA.API.Design.NewEvent("BadgeAwarded:Zone" + (zoneNum + 1).ToString() + ":Bronze");
 			}		
 			PlayerPrefsX.Save ();
 		}

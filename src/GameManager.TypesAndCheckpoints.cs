@@ -313,7 +313,7 @@ public partial class GameManager : MonoBehaviour {
 			int[] dbooster = PlayerPrefsX.GetIntArray("DefenderBoosters");
 			int n = 0;
 			foreach(string dname in dnames) {
-				Transform inst = (Transform)PoolManager.Pools["Pool_Standard"].Spawn(PoolManager.Pools["Pool_Standard"].prefabs[dname]);
+				Transform inst = PoolManager.Pools["Pool_Standard"].Spawn(PoolManager.Pools["Pool_Standard"].prefabs[dname]);
 				inst.position = dpos[n];
 				inst.rotation = drot[n];
 				SimpleDefender defender = inst.GetComponent<SimpleDefender>();
@@ -332,7 +332,7 @@ public partial class GameManager : MonoBehaviour {
 			string[] tnames = PlayerPrefsX.GetStringArray("TrapTypes");
 			int n = 0;
 			foreach(string tname in tnames) {
-				Transform inst = (Transform)PoolManager.Pools["Pool_Standard"].Spawn(PoolManager.Pools["Pool_Standard"].prefabs[tname]);
+				Transform inst = PoolManager.Pools["Pool_Standard"].Spawn(PoolManager.Pools["Pool_Standard"].prefabs[tname]);
 				inst.position = tpos[n];
 				SimpleTrap trap = inst.GetComponent<SimpleTrap>();
 				trap.OnGameLoaded();

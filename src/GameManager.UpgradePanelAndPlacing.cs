@@ -290,7 +290,7 @@ public partial class GameManager : MonoBehaviour {
 			return;
 
 		if(this.currentPlaceable) {
-			Ray ray = Camera.main.ScreenPointToRay((Vector3)fingerPos);
+			Ray ray = Camera.main.ScreenPointToRay(fingerPos);
 			RaycastHit[] rch = Physics.RaycastAll(ray, 500, 1 << LayerMask.NameToLayer("GroundPlane"));
 			if(rch.Length > 0) {
 				this.currentPlaceable.SetPlace(rch[0].point + new Vector3(0, 0, 0));

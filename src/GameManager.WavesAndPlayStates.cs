@@ -259,7 +259,7 @@ public partial class GameManager : MonoBehaviour {
 		
 		Camera.main.GetComponent<GameCamera>().clownOverlay.intensity = 0f;
 		Camera.main.GetComponent<GameCamera>().clownOverlay.enabled = true;
-		iTween.ValueTo(gameObject, iTween.Hash("from", (float)0, "to", -0.3f, "time", 1f, "easetype", iTween.EaseType.easeInOutQuart, "onupdatetarget", gameObject, "onupdate", "clownOverlayCallback"));
+		iTween.ValueTo(gameObject, iTween.Hash("from", 0f, "to", -0.3f, "time", 1f, "easetype", iTween.EaseType.easeInOutQuart, "onupdatetarget", gameObject, "onupdate", "clownOverlayCallback"));
 		
 		if(bonusRounds[0].zoneNum == zoneNum+1) {
 			iTween.MoveTo(Camera.main.gameObject, iTween.Hash("position", GameObject.Find("Nav_Cinematics/BonusWave").transform.position, "time", 6f, "easeType", iTween.EaseType.easeInOutQuad));

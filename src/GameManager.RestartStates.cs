@@ -238,8 +238,7 @@ public partial class GameManager : MonoBehaviour
     }
     if (AppManager.instance.pendingItemRewardID != null)
     {
-      string text = AppManager.instance.pendingItemRewardID;
-      switch (text)
+      switch (AppManager.instance.pendingItemRewardID)
       {
         case "RID_OIL":
           showToastMessage("Bonus Reward!  You got [ffd000]" + AppManager.instance.pendingItemRewardCount + " Sticky Oil Trap(s)!", "StoreIcon_Trap_Oil", true, "unlocked");

@@ -384,8 +384,7 @@ public partial class GameManager : MonoBehaviour {
 
 					AddDefender(this.currentPlaceable.GetComponent<SimpleDefender>());
 				} else {
-					int _cost = currentPlaceable.getCost();
-					this.currentMoney -= _cost;
+					this.currentMoney -= currentPlaceable.getCost();
 
 					syncUI(true, 0.6f);
 

@@ -36,19 +36,19 @@ public partial class GameManager : MonoBehaviour
             }
 			breachLabel.text = zoneHealth.ToString();
 		}
-		int bonusRoundsPlayed = 0;
-		int bonusRoundsThisZone = 0;
+		int bonusRoundsInZone = 0;
+		int bonusRoundsSoFar = 0;
 		for( int i = 0; i < bonusRounds.Length; i++ )
 		{
 			if( bonusRounds[i].waveNum - 1 <= waveNum && bonusRounds[i].zoneNum - 1 == zoneNum )
-				bonusRoundsThisZone++;
+				bonusRoundsSoFar++;
 			if( bonusRounds[i].zoneNum - 1 == zoneNum )
-				bonusRoundsPlayed++;
+				bonusRoundsInZone++;
 		}
-		int adjWaveNum = waveNum + 1 - bonusRoundsThisZone;
-		int adjWave = GameDefs.zones[zoneNum].waves.Length - bonusRoundsPlayed;
-		adjWaveNum = Mathf.Clamp( adjWaveNum, 1, adjWave );
-		waveLabel.text = adjWaveNum.ToString() + "/" + adjWave.ToString();
+		int adjWaveNum = waveNum + 1 - bonusRoundsSoFar;
+		int adjWaveCount = GameDefs.zones[zoneNum].waves.Length - bonusRoundsInZone;
+		adjWaveNum = Mathf.Clamp( adjWaveNum, 1, adjWaveCount );
+		waveLabel.text = adjWaveNum.ToString() + "/" + adjWaveCount.ToString();
 		
 		if( immediate )
 		{

@@ -41,9 +41,9 @@ public partial class GameManager : MonoBehaviour
 
         AudioController.PlayMusic("intro");
         AudioController.Play("crickets", 0.3f);
-        GameObject temp = GameObject.Find("Nav_Cinematics/Cin_IntroFrontDoor");
-        cinemaCam.transform.position = temp.transform.position;
-        cinemaCam.transform.rotation = temp.transform.rotation;
+        GameObject cinemaPoint = GameObject.Find("Nav_Cinematics/Cin_IntroFrontDoor");
+        cinemaCam.transform.position = cinemaPoint.transform.position;
+        cinemaCam.transform.rotation = cinemaPoint.transform.rotation;
         iTween.CameraFadeTo(iTween.Hash("amount", 0, "time", 1f));
         iTween.MoveAdd(cinemaCam.gameObject, iTween.Hash("amount", new Vector3(0, 0, 2), "time", 4, "easetype", iTween.EaseType.linear));
         yield return new WaitForSeconds(3f);
@@ -51,9 +51,9 @@ public partial class GameManager : MonoBehaviour
         yield return new WaitForSeconds(1f);
         AudioController.Stop("crickets");
 
-        temp = GameObject.Find("Nav_Cinematics/Cin_BilliardWindow");
-        cinemaCam.transform.position = temp.transform.position;
-        cinemaCam.transform.rotation = temp.transform.rotation;
+        cinemaPoint = GameObject.Find("Nav_Cinematics/Cin_BilliardWindow");
+        cinemaCam.transform.position = cinemaPoint.transform.position;
+        cinemaCam.transform.rotation = cinemaPoint.transform.rotation;
         iTween.CameraFadeTo(iTween.Hash("amount", 0, "time", 1f));
         AudioController.Play("staticTV");
         iTween.MoveAdd(cinemaCam.gameObject, iTween.Hash("amount", new Vector3(0.5f, 0, 0), "time", 4, "easetype", iTween.EaseType.linear));
@@ -62,18 +62,18 @@ public partial class GameManager : MonoBehaviour
         AudioController.Stop("staticTV", 1f);
         yield return new WaitForSeconds(1f);
 
-        temp = GameObject.Find("Nav_Cinematics/Cin_LoungeWindow");
-        cinemaCam.transform.position = temp.transform.position;
-        cinemaCam.transform.rotation = temp.transform.rotation;
+        cinemaPoint = GameObject.Find("Nav_Cinematics/Cin_LoungeWindow");
+        cinemaCam.transform.position = cinemaPoint.transform.position;
+        cinemaCam.transform.rotation = cinemaPoint.transform.rotation;
         iTween.CameraFadeTo(iTween.Hash("amount", 0, "time", 1f));
         iTween.MoveAdd(cinemaCam.gameObject, iTween.Hash("amount", new Vector3(-0.5f, 0, 0), "time", 4, "easetype", iTween.EaseType.linear));
         yield return new WaitForSeconds(3f);
         iTween.CameraFadeTo(iTween.Hash("amount", 1, "time", 1f));
         yield return new WaitForSeconds(1f);
 
-        temp = GameObject.Find("Nav_Cinematics/Cin_DiningWindow");
-        cinemaCam.transform.position = temp.transform.position;
-        cinemaCam.transform.rotation = temp.transform.rotation;
+        cinemaPoint = GameObject.Find("Nav_Cinematics/Cin_DiningWindow");
+        cinemaCam.transform.position = cinemaPoint.transform.position;
+        cinemaCam.transform.rotation = cinemaPoint.transform.rotation;
         iTween.CameraFadeTo(iTween.Hash("amount", 0, "time", 1f));
         iTween.MoveAdd(cinemaCam.gameObject, iTween.Hash("amount", new Vector3(0, 0.3f, 0), "time", 4, "easetype", iTween.EaseType.linear));
         yield return new WaitForSeconds(3f);
@@ -81,9 +81,9 @@ public partial class GameManager : MonoBehaviour
         yield return new WaitForSeconds(1f);
 
 
-        temp = GameObject.Find("Nav_Cinematics/Cin_Bedroom");
-        cinemaCam.transform.position = temp.transform.position;
-        cinemaCam.transform.rotation = temp.transform.rotation;
+        cinemaPoint = GameObject.Find("Nav_Cinematics/Cin_Bedroom");
+        cinemaCam.transform.position = cinemaPoint.transform.position;
+        cinemaCam.transform.rotation = cinemaPoint.transform.rotation;
         iTween.CameraFadeTo(iTween.Hash("amount", 0, "time", 1f));
         iTween.MoveAdd(cinemaCam.gameObject, iTween.Hash("amount", new Vector3(0, 0, 0.5f), "time", 4, "easetype", iTween.EaseType.linear));
         yield return new WaitForSeconds(3f);
@@ -91,9 +91,9 @@ public partial class GameManager : MonoBehaviour
         yield return new WaitForSeconds(1f);
 
         AudioController.Play("crickets", 0.3f);
-        temp = GameObject.Find("Nav_Cinematics/Cin_FrontPatio");
-        cinemaCam.transform.position = temp.transform.position;
-        cinemaCam.transform.rotation = temp.transform.rotation;
+        cinemaPoint = GameObject.Find("Nav_Cinematics/Cin_FrontPatio");
+        cinemaCam.transform.position = cinemaPoint.transform.position;
+        cinemaCam.transform.rotation = cinemaPoint.transform.rotation;
         iTween.CameraFadeTo(iTween.Hash("amount", 0, "time", 1f));
         iTween.MoveAdd(cinemaCam.gameObject, iTween.Hash("amount", new Vector3(0, 0, -0.5f), "time", 4, "easetype", iTween.EaseType.linear));
         yield return new WaitForSeconds(3f);
@@ -101,9 +101,9 @@ public partial class GameManager : MonoBehaviour
         yield return new WaitForSeconds(1f);
 
         AudioController.Stop("crickets");
-        temp = GameObject.Find("Nav_Cinematics/Cin_Garage");
-        cinemaCam.transform.position = temp.transform.position;
-        cinemaCam.transform.rotation = temp.transform.rotation;
+        cinemaPoint = GameObject.Find("Nav_Cinematics/Cin_Garage");
+        cinemaCam.transform.position = cinemaPoint.transform.position;
+        cinemaCam.transform.rotation = cinemaPoint.transform.rotation;
         iTween.CameraFadeTo(iTween.Hash("amount", 0, "time", 1f));
         iTween.MoveAdd(cinemaCam.gameObject, iTween.Hash("amount", new Vector3(-0.5f, 0, 0), "time", 4, "easetype", iTween.EaseType.linear));
         yield return new WaitForSeconds(3f);
@@ -135,9 +135,9 @@ public partial class GameManager : MonoBehaviour
         
 
         AudioController.Play("crickets", 0.3f);
-        temp = GameObject.Find("Nav_Cinematics/Zombies1");
-        cinemaCam.transform.position = temp.transform.position;
-        cinemaCam.transform.rotation = temp.transform.rotation;
+        cinemaPoint = GameObject.Find("Nav_Cinematics/Zombies1");
+        cinemaCam.transform.position = cinemaPoint.transform.position;
+        cinemaCam.transform.rotation = cinemaPoint.transform.rotation;
         iTween.CameraFadeTo(iTween.Hash("amount", 0, "time", 1f));
 
         toastBackground.enabled = true;
@@ -153,9 +153,9 @@ public partial class GameManager : MonoBehaviour
         yield return new WaitForSeconds(8f);
 
         //show defender items and fade out roof
-        temp = GameObject.Find("Nav_Cinematics/CIN_SecurityCam");
-        mainCam.transform.position = temp.transform.position;
-        mainCam.transform.rotation = temp.transform.rotation;
+        cinemaPoint = GameObject.Find("Nav_Cinematics/CIN_SecurityCam");
+        mainCam.transform.position = cinemaPoint.transform.position;
+        mainCam.transform.rotation = cinemaPoint.transform.rotation;
 
         grayscaleEffect.enabled = true;
         noiseEffect.enabled = true;

@@ -203,8 +203,8 @@ public partial class GameManager : MonoBehaviour
     int i = 0;
     while (i < GameDefs.zones[zoneNum].waves[waveNum].spawners.Length)
     {
-      GameDefs.SpawnInfo currentSpawner = GameDefs.zones[zoneNum].waves[waveNum].spawners[i];
-      EntranceInfo ent = GameObject.Find("Nav_Entrances/Entrance_" + currentSpawner.entrance).GetComponent<EntranceInfo>();
+      GameDefs.SpawnInfo spawnInfo = GameDefs.zones[zoneNum].waves[waveNum].spawners[i];
+      EntranceInfo ent = GameObject.Find("Nav_Entrances/Entrance_" + spawnInfo.entrance).GetComponent<EntranceInfo>();
       this.firstWaveEntrances.Add(ent);
       ++i;
     }

@@ -741,12 +741,12 @@ private void FingerGestures_OnFingerTap(int fingerIndex, Vector2 fingerPos) {
 		if ( selectedPlaceable ) {
 			DeselectCurrentSelection();
 		} else if ( closest ) {
-			var c = closest.GetComponent<Placeable>();
-			if ( c.canSelect() ) {
+			var placeable = closest.GetComponent<Placeable>();
+			if ( placeable.canSelect() ) {
 				AudioController.Play("upgradeMenu");
 				PoolManager.Pools["Pool_Standard"].SpawnEffect( selectedEffect, closest.transform.position + new Vector3(0f,0.025f,0f), transform.rotation, true );
-				c.select();
-				selectedPlaceable = c;
+				placeable.select();
+				selectedPlaceable = placeable;
 				
 				TweenAlpha.Begin(defPanel.gameObject, 0.05f, 0f);
 				TweenAlpha.Begin(trapPanel.gameObject, 0.05f, 0f);
@@ -757,7 +757,7 @@ private void FingerGestures_OnFingerTap(int fingerIndex, Vector2 fingerPos) {
 				TweenAlpha.Begin(trapLabelPanel.gameObject, 0.05f, 0f);
 				TweenAlpha.Begin(shieldPanel.gameObject, 0.05f, 0f);
 				
-				Vector3 vp = Camera.main.WorldToViewportPoint(c.transform.position);
+				Vector3 vp = Camera.main.WorldToViewportPoint(placeable.transform.position);
 				Vector3 distToMove = Vector3.zero;
 				float distScale = 1f;
 				if ( Camera.main.transform.position.y > 12f ) {
@@ -780,7 +780,7 @@ private void FingerGestures_OnFingerTap(int fingerIndex, Vector2 fingerPos) {
 					iTween.MoveTo(Camera.main.gameObject, iTween.Hash("position", Camera.main.transform.position + distToMove, "time", 0.2f, "easeType", iTween.EaseType.easeInOutQuad));
 				}
 				
-				if ( c.GetComponent<SimpleDefender>() && onDefenderSelected != null ) { 
+				if ( placeable.GetComponent<SimpleDefender>() && onDefenderSelected != null ) { 
 					onDefenderSelected(selectedPlaceable.GetComponent<SimpleDefender>());
 				}
 				

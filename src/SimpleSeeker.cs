@@ -671,9 +671,9 @@ public class SimpleSeeker : MonoBehaviour
 		if( levels[level].type == GameDefs.ZombieType.Unicycle ||
 			levels[level].type == GameDefs.ZombieType.Unicycle2 ||
 			levels[level].type == GameDefs.ZombieType.Unicycle3 ) {
-			foreach( Transform transform in levels[level].visibleTransforms ) {
-				if( transform.name == "ClownTrail" ) {
-					transform.gameObject.SetActive( false );
+			foreach( Transform visible in levels[level].visibleTransforms ) {
+				if( visible.name == "ClownTrail" ) {
+					visible.gameObject.SetActive( false );
 				}
 			}
 		}
@@ -1009,7 +1009,7 @@ public class SimpleSeeker : MonoBehaviour
 
 	IEnumerator EatBrainsState()
 	{
-		if((bool)animation["DropAndEatBrains"])
+		if(animation["DropAndEatBrains"])
 		{
 			animation.CrossFade("DropAndEatBrains");
 			animation.CrossFadeQueued("EatBrains");

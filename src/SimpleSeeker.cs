@@ -1155,7 +1155,7 @@ public class SimpleSeeker : MonoBehaviour
 						Transform gib = PoolManager.Pools["Pool_Standard"].Spawn(GameManager.instance.gib, t.position, Quaternion.identity);
 						if( gib ) {
 
-							gib.gameObject.rigidbody.AddExplosionForce( gibForce, lastExplosionPos, 3.0f, CUT_OFF_DISTANCE );
+							gib.gameObject.rigidbody.AddExplosionForce( gibForce, lastExplosionPos, 3.0f, 1.5f );
 							gib.gameObject.rigidbody.AddRelativeTorque( Vector3.up * UnityEngine.Random.Range( 0, 50 ) );
 							gib.gameObject.rigidbody.AddRelativeTorque( Vector3.right * UnityEngine.Random.Range( 0, 50 ) );
 							gib.gameObject.rigidbody.AddRelativeTorque( Vector3.forward * UnityEngine.Random.Range( 0, 5 ) );

@@ -580,7 +580,7 @@ public class SimpleDefender : Placeable
 		// feat elite upgrades
 		if(PlayerPrefsX.GetBool(this.eliteID))
 		{
-			this.eliteUpgradePercent = 0.30f;
+			this.eliteUpgradePercent = GameDefs.EliteUpgradePercent;
 			foreach(Renderer r in this.renderers)
 				if(r.material != null &&
 				   r.material.GetTexture("_MainTex") != null &&
@@ -589,9 +589,9 @@ public class SimpleDefender : Placeable
 		}
 		
 		// training upgrades
-		this.trainDamagePercent = PlayerPrefsX.GetInt("TrDa"+this.levels[0].achKillID, 0) * 0.05f;
-		this.trainArmorPercent = PlayerPrefsX.GetInt("TrAr"+this.levels[0].achKillID, 0) * 0.10f;	
-		this.trainRageSeconds = PlayerPrefsX.GetInt("TrRa"+this.levels[0].achKillID, 0) * 0.5f;	
+		this.trainDamagePercent = PlayerPrefsX.GetInt(GameDefs.DAMAGE_TRAIN+this.levels[0].achKillID, 0) * GameDefs.TrainingDamageIncPercent;
+		this.trainArmorPercent = PlayerPrefsX.GetInt(GameDefs.ARMOR_TRAIN+this.levels[0].achKillID, 0) * GameDefs.TrainingArmorIncPercent;	
+		this.trainRageSeconds = PlayerPrefsX.GetInt(GameDefs.RAGE_TRAIN+this.levels[0].achKillID, 0) * GameDefs.TrainingRageIncSec;	
 		
 		// setup firecontrol
 		this.fireCtl.interval			= this.levels[this.level].damageInterval;

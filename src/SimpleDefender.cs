@@ -461,8 +461,8 @@ public class SimpleDefender : Placeable
 			{
 				if(Vector3.Distance(targets[0].targetable.gameObject.transform.position, this.transform.position) > 3)
 				{
-					Transform cr = PoolManager.Pools["Pool_Standard"].Spawn(this.levels[this.level].tracer, t.position, t.rotation);
-       		 		cr.GetComponent<Tracer>().target = targets[0].targetable.gameObject;
+					Transform tracer = PoolManager.Pools["Pool_Standard"].Spawn(this.levels[this.level].tracer, t.position, t.rotation);
+       		 		tracer.GetComponent<Tracer>().target = targets[0].targetable.gameObject;
 				}
 			}
 		}

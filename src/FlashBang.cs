@@ -76,7 +76,7 @@ public class FlashBang : SimpleTrap
 		
         if (modelPrefab)
         {
-			modelInstance = PoolManager.Pools["Pool_Standard"].Spawn(modelPrefab, new Vector3(-100, -100, -100), modelPrefab.transform.rotation) as Transform;		
+			modelInstance = PoolManager.Pools["Pool_Standard"].Spawn(modelPrefab, new Vector3(-100, -100, -100), modelPrefab.transform.rotation);		
 		}
 		
 		iTween.ScaleTo(modelInstance.gameObject, new Vector3(2f, 2f, 2f), 1f);
@@ -125,9 +125,7 @@ public class FlashBang : SimpleTrap
 	
 	protected override bool onPlacingChanged() 
 	{		
-		bool ret = true;
-        
-        return ret;
+        return true;
 	}        
 	
 	protected override void stopPlaceMode(bool validPlacement) {

@@ -66,9 +66,7 @@ public class Nuke : SimpleTrap
 		    
     protected override bool onPlacingChanged() 
 	{		
-		bool ret = true;
-        
-        return ret;
+        return true;
 	}        
 	
 	private IEnumerator doEffect() {
@@ -85,7 +83,7 @@ public class Nuke : SimpleTrap
 		
         if (modelPrefab)
         {
-			modelInstance = PoolManager.Pools["Pool_Standard"].Spawn(modelPrefab, new Vector3(-100, -100, -100), modelPrefab.transform.rotation) as Transform;		
+			modelInstance = PoolManager.Pools["Pool_Standard"].Spawn(modelPrefab, new Vector3(-100, -100, -100), modelPrefab.transform.rotation);		
 		}
 		
 		iTween.ScaleTo(modelInstance.gameObject, new Vector3(2f, 2f, 2f), 1f);

@@ -51,9 +51,9 @@ public class Tarball : SimpleTrap {
             {
                 armedEffectInstance.renderer.enabled = visible;
             }
-            foreach (Renderer r1 in this.GetComponentsInChildren<Renderer>())
+            foreach (Renderer r in this.GetComponentsInChildren<Renderer>())
             {
-                r1.enabled = visible;
+                r.enabled = visible;
             }
         }
 

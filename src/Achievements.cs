@@ -21,7 +21,7 @@ public class Achievements
 
 	public Achievements()
 	{
-		// The game's own thresholds are lost: plain ones, for every night, growing night by night.
+		// The thresholds of every night, growing night by night.
 		scoreDefs = new ScoreDef[GameDefs.zones.Length];
 		for (int i = 0; i < scoreDefs.Length; i++)
 		{

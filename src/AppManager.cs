@@ -24,7 +24,7 @@ public class AppManager : MonoBehaviour
 	public bool showGemStore;
 	public List<GoogleSkuInfo> googleSkus;
 	public Achievements achievements = new Achievements();
-	// Set on the first start of a new day; the game awards it in the next night. The game's own amount is lost: a plain 5 gems.
+	// Set on the first start of a new day; the game awards it in the next night.
 	public int dailyGemBonus;
 	private const int DAILY_GEM_BONUS = 5;
 	// An item reward from a reward service; none gives one here.

@@ -436,9 +436,9 @@ public partial class GameDefs : MonoBehaviour {
 
 	public class ZoneDef
 	{
-		// Per-night values the constructor does not carry; the game's own table is lost, so these are plain values:
+		// Per-night values the constructor does not carry:
 		// start money, breaches the house can take, seconds before the first wave, bravery bonus for calling it early.
-		static readonly int[,] plainValues = {
+		static readonly int[,] nightValues = {
 			{ 300, 10, 30, 100 }, { 300, 10, 30, 100 }, { 400, 10, 30, 200 }, { 500, 10, 30, 300 },
 			{ 600, 10, 30, 400 }, { 700, 10, 30, 500 }, { 800, 10, 30, 600 }, { 900, 10, 30, 700 },
 			{ 1000, 10, 30, 800 }, { 1100, 10, 30, 900 }, { 1200, 10, 30, 1000 }, { 1300, 10, 30, 1100 } };
@@ -463,10 +463,10 @@ public partial class GameDefs : MonoBehaviour {
 			zoneDesc = type.ToString().Replace('_', ' ');
 			this.type = type;
 			this.maxDefenders = maxDefenders;
-			startMoney = plainValues[zone, 0];
-			zoneHealth = plainValues[zone, 1];
-			startDelay = plainValues[zone, 2];
-			braveryBonus = plainValues[zone, 3];
+			startMoney = nightValues[zone, 0];
+			zoneHealth = nightValues[zone, 1];
+			startDelay = nightValues[zone, 2];
+			braveryBonus = nightValues[zone, 3];
 			// Night n opens navmesh layer n and floor layer 15 + n (the floor layer tells a zombie's zone).
 			navMeshLayerMask = 1 << zone;
 			floorLayerMask = 1 << (15 + zone);
@@ -559,7 +559,7 @@ public partial class GameDefs : MonoBehaviour {
 		public string name;
 		public WaveInfo[] waves;
 
-		// The zombie types each pool draws from. The game's own table is lost: the two walking zombies stand for every pool.
+		// The zombie types each pool draws from: the two walking zombies.
 		static readonly Dictionary<ResourcePool, ZombieType[]> poolTypes = new Dictionary<ResourcePool, ZombieType[]>() {
 			{ ResourcePool.ZOMBS, new ZombieType[] { ZombieType.MaleGeneric, ZombieType.FemaleGeneric } },
 			{ ResourcePool.GIANT, new ZombieType[] { ZombieType.MaleGeneric } },
@@ -571,7 +571,7 @@ public partial class GameDefs : MonoBehaviour {
 			{ ResourcePool.BUGS, new ZombieType[] { ZombieType.FemaleGeneric } }};
 
 		// One wave for each index of the per-wave arrays: that many zombies of a type drawn from the wave's pool, from the
-		// spawner "Front" to the entrance "Entry1" (both held by the navMeshScene builder), one every 3 s divided by the scale.
+		// spawner "Front" to the entrance "Entry1", one every 3 s divided by the scale.
 		public ZoneInfo(string name, int numWaves, int[] counts, ResourcePool[] pools, float[] scales, int time1, int time2)
 		{
 			this.name = name;

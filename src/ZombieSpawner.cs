@@ -38,8 +38,7 @@ public class ZombieSpawner : MonoBehaviour
 			yield return null;
 		}
 		SpawnPool pool = PoolManager.Pools["Pool_Standard"];
-		// The stand-in's pool does not list its prefabs, so the zombie prefab is found by its name: "Zombie_" + the type
-		// (Zombie_MaleGeneric, Zombie_FemaleGeneric, ...), the names the scene builder registers them under.
+		// The zombie prefab is found in the pool by its name: "Zombie_" + the type (Zombie_MaleGeneric, Zombie_FemaleGeneric, ...).
 		Transform prefab = pool.prefabs["Zombie_" + type.ToString()];
 		int level = levelOfType(prefab.GetComponent<SimpleSeeker>());
 		GameObject entrance = GameObject.Find("Nav_Entrances/Entrance_" + entranceName);

@@ -24,10 +24,7 @@ public class DeviceShaderReplacement : MonoBehaviour
 
     void Start()
     {
-        bool replate_force = false;
-        replate_force = replace_android;
-
-        if (replate_force)
+        if (replace_android)
         {
             ProcessTransform(transform, fromShader, toShader);
         }

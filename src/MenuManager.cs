@@ -182,7 +182,7 @@ public class MenuManager : MonoBehaviour
 		float val = Mathf.Clamp(value, 0.001f, 1f);
 		PlayerPrefsX.SetFloat("MusicVolume", val);
 		PlayerPrefsX.Save();
-		AudioController.SetCategoryVolume("Music", (float)val);
+		AudioController.SetCategoryVolume("Music", val);
 	}
 
 	private void OnSoundEffectsVolumeChange(float value)
@@ -190,7 +190,7 @@ public class MenuManager : MonoBehaviour
 		float val = Mathf.Clamp(value, 0.001f, 1f);
 		PlayerPrefsX.SetFloat("EffectsVolume", val);
 		PlayerPrefsX.Save();
-		AudioController.SetCategoryVolume("SFX", (float)val);
+		AudioController.SetCategoryVolume("SFX", val);
 		if (FingerGestures.Touches.Count > 0 && !AudioController.IsPlaying("HandGun_L1"))
 		{
 			AudioController.Play("HandGun_L1");
@@ -713,7 +713,7 @@ public class MenuManager : MonoBehaviour
 	private IEnumerator MainMenuState ()
 	{
 		AudioController.Play("swoosh");
-		Screen.sleepTimeout = (-2);
+		Screen.sleepTimeout = SleepTimeout.SystemSetting;
 		// move menu onto the screen
 		MainPanel.GetComponent<UIAnchor>().relativeOffset = new Vector2(MainPanel.GetComponent<UIAnchor>().relativeOffset.x, this.offScreenYOffset);
 		MainPanel.gameObject.SetActive(true);

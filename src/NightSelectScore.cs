@@ -28,7 +28,7 @@ public class NightSelectScore : MonoBehaviour {
 				text.color = bronzeColor;
 			
 		}else if(nightIndex == PlayerPrefsX.GetInt("CurrentZone")){
-			text.text = ((float)PlayerPrefsX.GetInt("CurrentWave")/(float)GameDefs.zones[nightIndex].waves.Length).ToString("P0");
+			text.text = ((float)PlayerPrefsX.GetInt("CurrentWave")/GameDefs.zones[nightIndex].waves.Length).ToString("P0");
 			text.color = Color.white;
 		}else{
 			text.text = string.Empty;

@@ -17,7 +17,6 @@ public class NightSelectShieldName : MonoBehaviour {
 	}
 	
 	void OnEnable () {
-		int hs = PlayerPrefsX.GetInt("NightHighScore"+nightIndex);
 		if(nightIndex < PlayerPrefsX.GetInt("CurrentZone")){
 			if(PlayerPrefsX.GetInt("NightHighShield"+nightIndex) == 3){
 				text.text = "PLATINUM";

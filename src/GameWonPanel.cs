@@ -59,30 +59,30 @@ public class GameWonPanel : MonoBehaviour {
 		if(PlayerPrefsX.GetInt("NightHighScore"+i,0) >= AppManager.instance.achievements.scoreDefs[i].platScore)
 		{
 			nightMedalLabel.text = "PLATINUM";
-			Color tmpColor = GameDefs.platShieldColor;
-			nightScoreLabel.color = tmpColor;
-			nightMedalLabel.color = tmpColor;
+			Color medalColor = GameDefs.platShieldColor;
+			nightScoreLabel.color = medalColor;
+			nightMedalLabel.color = medalColor;
 		}
 		else if(PlayerPrefsX.GetInt("NightHighScore"+i,0) >= AppManager.instance.achievements.scoreDefs[i].goldScore)
 		{
 			nightMedalLabel.text = "GOLD";
-			Color tmpColor = GameDefs.goldShieldColor;
-			nightScoreLabel.color = tmpColor;
-			nightMedalLabel.color = tmpColor;
+			Color medalColor = GameDefs.goldShieldColor;
+			nightScoreLabel.color = medalColor;
+			nightMedalLabel.color = medalColor;
 		}
 		else if(PlayerPrefsX.GetInt("NightHighScore"+i,0) >= AppManager.instance.achievements.scoreDefs[i].silverScore)
 		{
 			nightMedalLabel.text = "SILVER";
-			Color tmpColor = GameDefs.silverShieldColor;
-			nightScoreLabel.color = tmpColor;
-			nightMedalLabel.color = tmpColor;
+			Color medalColor = GameDefs.silverShieldColor;
+			nightScoreLabel.color = medalColor;
+			nightMedalLabel.color = medalColor;
 		}
 		else if(PlayerPrefsX.GetInt("NightHighScore"+i,0) >= AppManager.instance.achievements.scoreDefs[i].bronzeScore)
 		{
 			nightMedalLabel.text = "BRONZE";
-			Color tmpColor = GameDefs.bronzeShieldColor;
-			nightScoreLabel.color = tmpColor;
-			nightMedalLabel.color = tmpColor;
+			Color medalColor = GameDefs.bronzeShieldColor;
+			nightScoreLabel.color = medalColor;
+			nightMedalLabel.color = medalColor;
 		}
 		else
 		{

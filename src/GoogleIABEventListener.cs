@@ -127,17 +127,17 @@ public class GoogleIABEventListener : MonoBehaviour
                         }
                 }
             PlayerPrefsX.Save();
-            List<string> savetoFormat = new List<string>();
+            List<string> consumables = new List<string>();
             foreach (GooglePurchase purchase in purchases)
             {
                 if (purchase.productId == "IAP_ProximityMines".ToLower() || purchase.productId == "IAP_TarPuddles".ToLower() || purchase.productId == "IAP_ZombieTraps".ToLower() || purchase.productId == "IAP_FireRains".ToLower() || purchase.productId == "IAP_Nukes".ToLower() || purchase.productId == "IAP_FlashBangs".ToLower() || purchase.productId == "IAP_TrapPack".ToLower() || purchase.productId == "IAP_MobStopperPack".ToLower() || purchase.productId == "IAP_RekillerRevolution".ToLower() || purchase.productId == "IAP_GemPack1".ToLower() || purchase.productId == "IAP_GemPack2".ToLower() || purchase.productId == "IAP_GemPack3".ToLower() || purchase.productId == "IAP_GemPack4".ToLower() || purchase.productId == "IAP_GemPack5".ToLower() || purchase.productId == "IAP_GemPack6".ToLower())
                 {
-                    savetoFormat.Add(purchase.productId);
+                    consumables.Add(purchase.productId);
                 }
             }
-            if (savetoFormat.Count > 0)
+            if (consumables.Count > 0)
             {
-                GoogleIAB.consumeProducts(savetoFormat.ToArray());
+                GoogleIAB.consumeProducts(consumables.ToArray());
             }
 		}
 	}

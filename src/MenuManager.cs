@@ -159,9 +159,9 @@ public class MenuManager : MonoBehaviour
 		GPGManager.userSignedOutEvent -= userSignedOutEvent;
 	}
 
-	private void alertButtonClickedEvent( string positiveButton )
+	private void alertButtonClickedEvent( string clickedButton )
 	{
-		if( positiveButton == "Sign Out" )
+		if( clickedButton == "Sign Out" )
 		{
 			PlayGameServices.signOut();
 		}
@@ -268,20 +268,20 @@ public class MenuManager : MonoBehaviour
 		if( subStorePanel == storePanelGems )
 		{
 			storeTabGems.spriteName = "StoreIcon_Tab_Pushed";
-			var position2 = new Vector3( lastGemsPanelX, 349.54f, -60.59f );
-			SpringPanel.Begin( storePanelGems.gameObject, position2, 1000 );
+			var position = new Vector3( lastGemsPanelX, 349.54f, -60.59f );
+			SpringPanel.Begin( storePanelGems.gameObject, position, 1000 );
 		}
 		if( subStorePanel == storePanelBoosters )
 		{
 			storeTabBoosters.spriteName = "StoreIcon_Tab_Pushed";
-			var position3 = new Vector3( lastBoostersPanelX, 349.54f, -60.59f );
-			SpringPanel.Begin( storePanelBoosters.gameObject, position3, 1000 );
+			var position = new Vector3( lastBoostersPanelX, 349.54f, -60.59f );
+			SpringPanel.Begin( storePanelBoosters.gameObject, position, 1000 );
 		}
 		if( subStorePanel == storePanelItems )
 		{
 			storeTabItems.spriteName = "StoreIcon_Tab_Pushed";
-			var position4 = new Vector3( lastItemsPanelX, 349.54f, -60.59f );
-			SpringPanel.Begin( storePanelItems.gameObject, position4, 1000 );
+			var position = new Vector3( lastItemsPanelX, 349.54f, -60.59f );
+			SpringPanel.Begin( storePanelItems.gameObject, position, 1000 );
 		}
 	}
 

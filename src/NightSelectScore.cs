@@ -15,9 +15,9 @@ public class NightSelectScore : MonoBehaviour {
 	}
 	
 	void OnEnable () {
-		int hs = PlayerPrefsX.GetInt("NightHighScore"+nightIndex);
+		int highScore = PlayerPrefsX.GetInt("NightHighScore"+nightIndex);
 		if(nightIndex < PlayerPrefsX.GetInt("CurrentZone")){
-			text.text = hs.ToString("n0");
+			text.text = highScore.ToString("n0");
 			if(PlayerPrefsX.GetInt("NightHighShield"+nightIndex) == 3)
 				text.color = platColor;
 			else if(PlayerPrefsX.GetInt("NightHighShield"+nightIndex) == 2)

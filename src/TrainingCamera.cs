@@ -228,25 +228,25 @@ public class TrainingCamera : MonoBehaviour {
 			
 			HOTween.To( damageFill, 0.5f, "fillAmount", 0 );
 			
-			float eliteCount = 0;
+			float eliteBonus = 0;
 			
 			if( PlayerPrefsX.GetBool( trainingDefs[currentIndex].prefab.eliteID, false ) ) {
-				eliteCount = 0.3f;
+				eliteBonus = 0.3f;
 			}
 			
-			float damage = trainingDefs[currentIndex].prefab.levels[3].damageAmount + ( trainingDefs[currentIndex].prefab.levels[3].damageAmount * eliteCount );
+			float damage = trainingDefs[currentIndex].prefab.levels[3].damageAmount + ( trainingDefs[currentIndex].prefab.levels[3].damageAmount * eliteBonus );
 			currentDamageLabel.text = damage.ToString("#.#");
 		}
 		else {
 			HOTween.To( damageFill, 0.5f, "fillAmount", trainCount / 6f );
 			
-			float eliteCount = 0;
+			float eliteBonus = 0;
 			
 			if( PlayerPrefsX.GetBool( trainingDefs[currentIndex].prefab.eliteID, false ) ) {
-				eliteCount = 0.3f;
+				eliteBonus = 0.3f;
 			}
 			
-			float damage = trainingDefs[currentIndex].prefab.levels[3].damageAmount + ( trainingDefs[currentIndex].prefab.levels[3].damageAmount * eliteCount );
+			float damage = trainingDefs[currentIndex].prefab.levels[3].damageAmount + ( trainingDefs[currentIndex].prefab.levels[3].damageAmount * eliteBonus );
 			
 			damage += damage * ( trainCount * 5f / 100f );
 			
@@ -256,15 +256,15 @@ public class TrainingCamera : MonoBehaviour {
 		fireRateLabel.text = "Per Hit\nFire Rate " + trainingDefs[currentIndex].prefab.levels[3].damageInterval.ToString("#.#") + "s";
 		
 		for( int i = 0; i < damageSegLabels.Length; i++ ) {
-			float eliteCount = 0;
+			float eliteBonus = 0;
 			
 			if( PlayerPrefsX.GetBool( trainingDefs[currentIndex].prefab.eliteID, false ) ) {
-				eliteCount = 0.3f;
+				eliteBonus = 0.3f;
 			}
 			
 			
 			
-			float damage = trainingDefs[currentIndex].prefab.levels[3].damageAmount + ( trainingDefs[currentIndex].prefab.levels[3].damageAmount * eliteCount );
+			float damage = trainingDefs[currentIndex].prefab.levels[3].damageAmount + ( trainingDefs[currentIndex].prefab.levels[3].damageAmount * eliteBonus );
 			
 			damage += damage * ( ( i + 1 ) * 5f / 100f );
 			

@@ -222,7 +222,7 @@ public class TrainingCamera : MonoBehaviour {
 
 		int trainCount = PlayerPrefsX.GetInt( "TrDa" + trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
 		
-		trainDamageButton.gameObject.SetActive( trainCount != 6 );
+		trainDamageButton.gameObject.SetActive( trainCount != GameDefs.MAX_TRAIN );
 			
 		if( trainCount == 0  ) {
 			
@@ -231,7 +231,7 @@ public class TrainingCamera : MonoBehaviour {
 			float eliteBonus = 0;
 			
 			if( PlayerPrefsX.GetBool( trainingDefs[currentIndex].prefab.eliteID, false ) ) {
-				eliteBonus = 0.3f;
+				eliteBonus = GameDefs.EliteUpgradePercent;
 			}
 			
 			float damage = trainingDefs[currentIndex].prefab.levels[3].damageAmount + ( trainingDefs[currentIndex].prefab.levels[3].damageAmount * eliteBonus );
@@ -243,7 +243,7 @@ public class TrainingCamera : MonoBehaviour {
 			float eliteBonus = 0;
 			
 			if( PlayerPrefsX.GetBool( trainingDefs[currentIndex].prefab.eliteID, false ) ) {
-				eliteBonus = 0.3f;
+				eliteBonus = GameDefs.EliteUpgradePercent;
 			}
 			
 			float damage = trainingDefs[currentIndex].prefab.levels[3].damageAmount + ( trainingDefs[currentIndex].prefab.levels[3].damageAmount * eliteBonus );
@@ -259,7 +259,7 @@ public class TrainingCamera : MonoBehaviour {
 			float eliteBonus = 0;
 			
 			if( PlayerPrefsX.GetBool( trainingDefs[currentIndex].prefab.eliteID, false ) ) {
-				eliteBonus = 0.3f;
+				eliteBonus = GameDefs.EliteUpgradePercent;
 			}
 			
 			
@@ -277,7 +277,7 @@ public class TrainingCamera : MonoBehaviour {
 		
 		trainCount = PlayerPrefsX.GetInt( "TrAr" +trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
 		
-		trainArmorButton.gameObject.SetActive( trainCount != 6 );
+		trainArmorButton.gameObject.SetActive( trainCount != GameDefs.MAX_TRAIN );
 			
 		if( trainCount == 0  ) {
 			HOTween.To( armorFill, 0.5f, "fillAmount", 0 );
@@ -295,7 +295,7 @@ public class TrainingCamera : MonoBehaviour {
 		
 		trainCount = PlayerPrefsX.GetInt( "TrRa" +trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
 		
-		trainRageButton.gameObject.SetActive( trainCount != 6 );
+		trainRageButton.gameObject.SetActive( trainCount != GameDefs.MAX_TRAIN );
 		
 		if( trainCount == 0  ) {
 			HOTween.To( rageFill, 0.5f, "fillAmount", 0 );
@@ -305,7 +305,7 @@ public class TrainingCamera : MonoBehaviour {
 		else {
 			HOTween.To( rageFill, 0.5f, "fillAmount", trainCount / 6f );
 			
-			currentRageLabel.text = ( ( trainCount * 0.5f ) + 6f ).ToString("#.#");
+			currentRageLabel.text = ( ( trainCount * GameDefs.TrainingRageIncSec ) + 6f ).ToString("#.#");
 		}
 		
 		currentRagePrice.text = trainingDefs[currentIndex].rageCost.ToString();
@@ -332,7 +332,7 @@ public class TrainingCamera : MonoBehaviour {
 		
 		int currentTrain = PlayerPrefsX.GetInt( "TrDa" +trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
 		
-		if( currentTrain < 6 ) {
+		if( currentTrain < GameDefs.MAX_TRAIN ) {
 			foreach( Renderer r in trainingDefs[currentIndex].defender.GetComponentsInChildren<Renderer>() ) {
 				iTween.ColorTo( r.gameObject, iTween.Hash( "name", "rageflash", "r", 1.3f, "g", 0f, "b", 2f, "time", 0.3f, "looptype", iTween.LoopType.pingPong, "includechildren", false ) );
 			}
@@ -389,7 +389,7 @@ public class TrainingCamera : MonoBehaviour {
 		
 		int currentTrain = PlayerPrefsX.GetInt( "TrAr" +trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
 		
-		if( currentTrain < 6 ) {
+		if( currentTrain < GameDefs.MAX_TRAIN ) {
 			foreach( Renderer r in trainingDefs[currentIndex].defender.GetComponentsInChildren<Renderer>() ) {
 				iTween.ColorTo( r.gameObject, iTween.Hash( "name", "rageflash", "r", 1f, "g", 0.8f, "b", 2f, "time", 0.3f, "looptype", iTween.LoopType.pingPong, "includechildren", false ) );
 			}
@@ -446,7 +446,7 @@ public class TrainingCamera : MonoBehaviour {
 
 		int currentTrain = PlayerPrefsX.GetInt( "TrRa" +trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
 		
-		if( currentTrain < 6 ) {
+		if( currentTrain < GameDefs.MAX_TRAIN ) {
 			foreach( Renderer r in trainingDefs[currentIndex].defender.GetComponentsInChildren<Renderer>() ) {
 				iTween.ColorTo( r.gameObject, iTween.Hash( "name", "rageflash", "r", 1f, "g", 0.3f, "b", 0.3f, "time", 0.3f, "looptype", iTween.LoopType.pingPong, "includechildren", false ) );
 			}

@@ -220,7 +220,7 @@ public class TrainingCamera : MonoBehaviour {
 	
 	public void syncUI() {
 
-		int trainCount = PlayerPrefsX.GetInt( "TrDa" + trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
+		int trainCount = PlayerPrefsX.GetInt( GameDefs.DAMAGE_TRAIN + trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
 		
 		trainDamageButton.gameObject.SetActive( trainCount != GameDefs.MAX_TRAIN );
 			
@@ -275,7 +275,7 @@ public class TrainingCamera : MonoBehaviour {
 		
 		// armor
 		
-		trainCount = PlayerPrefsX.GetInt( "TrAr" +trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
+		trainCount = PlayerPrefsX.GetInt( GameDefs.ARMOR_TRAIN +trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
 		
 		trainArmorButton.gameObject.SetActive( trainCount != GameDefs.MAX_TRAIN );
 			
@@ -293,7 +293,7 @@ public class TrainingCamera : MonoBehaviour {
 		
 		// rage
 		
-		trainCount = PlayerPrefsX.GetInt( "TrRa" +trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
+		trainCount = PlayerPrefsX.GetInt( GameDefs.RAGE_TRAIN +trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
 		
 		trainRageButton.gameObject.SetActive( trainCount != GameDefs.MAX_TRAIN );
 		
@@ -330,7 +330,7 @@ public class TrainingCamera : MonoBehaviour {
 	
 	private IEnumerator trainDamageSequence() {
 		
-		int currentTrain = PlayerPrefsX.GetInt( "TrDa" +trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
+		int currentTrain = PlayerPrefsX.GetInt( GameDefs.DAMAGE_TRAIN +trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
 		
 		if( currentTrain < GameDefs.MAX_TRAIN ) {
 			foreach( Renderer r in trainingDefs[currentIndex].defender.GetComponentsInChildren<Renderer>() ) {
@@ -349,7 +349,7 @@ public class TrainingCamera : MonoBehaviour {
 			
 			currentTrain += 1;
 			
-			PlayerPrefsX.SetInt( "TrDa" + trainingDefs[currentIndex].prefab.levels[0].achKillID, currentTrain );
+			PlayerPrefsX.SetInt( GameDefs.DAMAGE_TRAIN + trainingDefs[currentIndex].prefab.levels[0].achKillID, currentTrain );
 			PlayerPrefsX.Save();
 			
 			GA.API.Design.NewEvent( "TrainedDamage" + (currentTrain).ToString() );
@@ -387,7 +387,7 @@ public class TrainingCamera : MonoBehaviour {
 	
 	private IEnumerator trainArmorSequence() {
 		
-		int currentTrain = PlayerPrefsX.GetInt( "TrAr" +trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
+		int currentTrain = PlayerPrefsX.GetInt( GameDefs.ARMOR_TRAIN +trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
 		
 		if( currentTrain < GameDefs.MAX_TRAIN ) {
 			foreach( Renderer r in trainingDefs[currentIndex].defender.GetComponentsInChildren<Renderer>() ) {
@@ -406,7 +406,7 @@ public class TrainingCamera : MonoBehaviour {
 			
 			currentTrain += 1;
 			
-			PlayerPrefsX.SetInt( "TrAr" + trainingDefs[currentIndex].prefab.levels[0].achKillID, currentTrain );
+			PlayerPrefsX.SetInt( GameDefs.ARMOR_TRAIN + trainingDefs[currentIndex].prefab.levels[0].achKillID, currentTrain );
 			PlayerPrefsX.Save();
 			
 			GA.API.Design.NewEvent( "TrainedArmor" + (currentTrain).ToString() );
@@ -444,7 +444,7 @@ public class TrainingCamera : MonoBehaviour {
 	
 	private IEnumerator trainRageSequence() {
 
-		int currentTrain = PlayerPrefsX.GetInt( "TrRa" +trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
+		int currentTrain = PlayerPrefsX.GetInt( GameDefs.RAGE_TRAIN +trainingDefs[currentIndex].prefab.levels[0].achKillID, 0 );
 		
 		if( currentTrain < GameDefs.MAX_TRAIN ) {
 			foreach( Renderer r in trainingDefs[currentIndex].defender.GetComponentsInChildren<Renderer>() ) {
@@ -463,7 +463,7 @@ public class TrainingCamera : MonoBehaviour {
 			
 			currentTrain += 1;
 			
-			PlayerPrefsX.SetInt( "TrRa" + trainingDefs[currentIndex].prefab.levels[0].achKillID, currentTrain );
+			PlayerPrefsX.SetInt( GameDefs.RAGE_TRAIN + trainingDefs[currentIndex].prefab.levels[0].achKillID, currentTrain );
 			PlayerPrefsX.Save();
 			
 			GA.API.Design.NewEvent( "TrainedRage" + (currentTrain).ToString() );
